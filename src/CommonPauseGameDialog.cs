@@ -1,0 +1,85 @@
+using UnityEngine;
+using SimpleSignals;
+
+/// <summary>
+/// Pause overlay. It appears instantly on pause and animates out on resume or when the game ends.
+/// </summary>
+public class CommonPauseGameDialog : MonoBehaviour
+{
+    public CanvasGroup CanvasGroup;
+    public Transform DialogTransform;
+    public float animSpeed = 0.25f;
+
+    private float scale = 0.9f;
+
+    bool isShown = false;
+
+    void Start ()
+    {
+        GlobalContext.BindSignals (this);
+        Hide (false);
+    }
+
+    [ListenTo (typeof (PauseGameSignal))]
+    public void OnPauseGameSignal ()
+    {
+        // Shown without animation, so the overlay covers the board as soon as play is paused.
+        Show (false);
+    }
+
+    [ListenTo (typeof (ResumeGameSignal))]
+    public void OnResumeGameSignal ()
+    {
+        // Only animates when it was open. Otherwise the hide is instant, so no stray fade plays.
+        Hide (isShown);
+    }
+
+    [ListenTo (typeof (EndGameSignal))]
+    public void OnEndGameSignal ()
+    {
+        Hide (isShown);
+    }
+
+    public void Show (bool animated)
+    {
+        CanvasGroup.blocksRaycasts = true;
+        CanvasGroup.interactable = true;
+        isShown = true;
+
+        if (animated) {
+            StartCoroutine (Anims.interp (animSpeed, 0, Anims.Modes.EaseOut, (pct) => {
+                if (CanvasGroup != null) {
+                    CanvasGroup.alpha = pct;
+                }
+                DialogTransform.localScale = Vector3.Lerp (Vector3.one * scale, Vector3.one, pct);
+            }));
+        } else {
+            // An instant change cancels any running tween, so it cannot overwrite the alpha
+            // afterwards.
+            StopAllCoroutines ();
+            CanvasGroup.alpha = 1f;
+        }
+    }
+
+    public void Hide (bool animated)
+    {
+        CanvasGroup.blocksRaycasts = false;
+        CanvasGroup.interactable = false;
+        isShown = false;
+
+        if (animated) {
+            StartCoroutine (Anims.interp (animSpeed, 0, Anims.Modes.EaseIn, (pct) => {
+                if (CanvasGroup != null) {
+                    CanvasGroup.alpha = 1 - pct;
+                }
+                DialogTransform.localScale = Vector3.Lerp (Vector3.one, Vector3.one * scale, pct);
+            }, null, () => {
+                // The scale is restored to 1 so the next show starts from a known size.
+                DialogTransform.localScale = Vector3.one;
+            }));
+        } else {
+            StopAllCoroutines ();
+            CanvasGroup.alpha = 0f;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace Tether
+{
+	/// <summary>
+	/// animations - Two gameObjects should help here.
+	/// - one GameObject for scale/rotation work, etc. (and the AnimAutoBase to use)
+	/// - one GameObject for look at camera (but only using rotation, so we don't disrupt other animations)
+	/// Easy to combine several, and the 2nd gameobject will always pull the 1st in.
+	/// </summary>
+	public class AnimAutoScale: AnimAutoBase {
+		// using overall localtime - do not need any deltaTime values for movements like rotation.  Those are frame independent.
+		
+		// start and end for animations - like t0 and t1 in tweening for both scale and rotate
+		public Vector3 animMin = Vector3.zero;
+		public Vector3 animMax = Vector3.one;
+
+		/// <summary>
+		/// Update this instance.
+		/// </summary>
+		void Update ()
+		{
+			if ( playing )
+			{	// update our timing
+				updateLocalTime();
+				updateScale();
+			}
+		}
+
+		/// <summary>
+		/// Updates the scale.
+		/// </summary>
+		void updateScale()
+		{
+			// Scale is unclamped, so a pct below 0 can invert the scale or one above 1 can exceed
+			// animMax.
+			var pct = Anims.getPct ( getOffsetTime(), animPeriod, animMode, animCurve);
+
+			// set our animations
+			mTransform.localScale = Vector3.LerpUnclamped(animMin, animMax, pct);
+
+		}
+	}
+}
