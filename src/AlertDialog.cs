@@ -49,7 +49,7 @@ public class AlertDialog : MonoBehaviour
         }
     }
 
-    public void show( bool animated )
+    public void show( bool animated = true )
     {
         gameObject.SetActive(true);
 
@@ -80,7 +80,7 @@ public class AlertDialog : MonoBehaviour
         startFuses(0);
     }
 
-    public void hide( bool animated )
+    public void hide( bool animated = true )
     {
         if ( !shown ) return;
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using DG.Tweening;
-using Torvirel.Anims;
 
 using static Tools;
 using static Extensions;

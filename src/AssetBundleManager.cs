@@ -243,7 +243,7 @@ public class AssetBundleManager : MonoBehaviour
 	// Switching datasource
 	//
 
-	[TitleGroup(groupTitle: "Data Source", boldTitle: true, horizontalLine: true, subtitle: "$currentBaseUrl")]
+	[TitleGroup(title: "Data Source", boldTitle: true, horizontalLine: true, subtitle: "$currentBaseUrl")]
 	[ButtonGroup("Data Source/DataSource")]
 	public static void UseCDN()
 	{

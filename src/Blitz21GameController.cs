@@ -642,7 +642,7 @@ IEnumerator moveCardToStack(PlayingCard card, CardStack stack) {
 	undoTrackClear();
 	// Waits until the card stops animating before reparenting it, so a running drop does not fight
 	// the new one.
-	while (card.state != PlayingCard.CardState.Idle) {
+	while (card.state != PlayingCard.CardState.Static) {
 		yield return null;
 	}
 
@@ -1125,7 +1125,7 @@ private void updateSolver() {
 		undoTrackClear();
 		blitzTimerView.spawnOutOfMoves(null);
 		StartCoroutine(Anims.delay(gameEndDelay, delegate {
-			showGameSummary(ScoreSummaryView.ReasonValue.NoMoves);
+			showGameSummary(1);
 		}));
 	}
 	else if (solver.checkGameComplete()) {
@@ -1187,7 +1187,7 @@ IEnumerator solveRemainCards() {
 		solveCardRemain(card);
 		yield return new WaitForSeconds(cardRemainDelay);
 	}
-	showGameSummary(ScoreSummaryView.ReasonValue.Complete);
+	showGameSummary(3);
 }
 
 public void requestEndGame() {

@@ -118,7 +118,7 @@ public class Blitz21StackView : MonoBehaviour
         }
     }
 
-    public void updateHint(bool enabled, bool animated)
+    public void updateHint(bool enabled, bool animated = true)
     {
         if(animated)
         {

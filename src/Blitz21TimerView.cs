@@ -180,7 +180,7 @@ public float setScoreWithStackBonus(float newScore, Vector3 startPos, int bonusI
     /// Same queuing and scoring rules as setScoreWithStackBonus, but it uses streak sprites and
     /// streakMove, and there is no end inset.
     /// </summary>
-    public float setScoreWithStreakBonus(float newScore, Vector3 startPos, int bonusIndex, int speed)
+    public float setScoreWithStreakBonus(float newScore, Vector3 startPos, int bonusIndex, int speed = 0)
     {
         if (Mathf.Abs(currentScore - newScore) < Mathf.Epsilon)
         {
@@ -271,7 +271,7 @@ public float setScoreWithStackBonus(float newScore, Vector3 startPos, int bonusI
 
     public GameObject wildIndicator;
 
-    public void showWild(bool animated)
+    public void showWild(bool animated = true)
     {
         if (animated)
         {
@@ -286,7 +286,7 @@ public float setScoreWithStackBonus(float newScore, Vector3 startPos, int bonusI
         }
     }
 
-    public void hideWild(bool animated)
+    public void hideWild(bool animated = true)
     {
         // If the indicator is already inactive, it is deactivated directly instead of starting a
         // fade that nobody would see.

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using SimpleMan;
 using Sirenix.OdinInspector;
 using System.Collections.Generic;
 using System;

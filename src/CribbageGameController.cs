@@ -399,13 +399,13 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		timerReset();       //be safe and reset the timer
 		game.resetScore();  //reset scoring variables on the game session
 
-		cribbageTimerView.setScoreAndUpdatePegs(game.score); //reset scoring variables on the timer view
+		cribbageTimerView.setScoreAndUpdatePegs(game.score, false, Vector3.zero); //reset scoring variables on the timer view
 		cribbageTimerView.setMaxStrikes(3);
 		cribbageTimerView.setStrikes(0);
 
 		handSummaryView.gameObject.Deactivate();  //make sure the summary view is hidden
 
-		audioModel.PlayMusic(audioModel.music, loop: true);
+		audioModel.PlayMusic(audioModel.music);
 
 		drawStackRemain.text = string.Empty;
 	}
@@ -468,8 +468,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 				dealStack.addCard(pc);
 
 				//have to raise the card above the game board
-				pc.pickup(animationPanel, order: 0);
-				pc.drop(dealStack, speed: 0);
+				pc.pickup(animationPanel, setSibling: 0);
+				pc.drop(dealStack, animated: false);
 			}
 		} while (!done);
 	}
@@ -488,7 +488,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			else
 			{
 				//reset its peroperties
-				pc.setMoveable();
+				pc.setMoveable(false);
 				pc.hideFace();
 				pc.clearForcedIndex();
 
@@ -498,8 +498,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 
 				dealStack.addCard(pc);
 
-				pc.pickup(animationPanel, order: 0);
-				pc.drop(dealStack, speed: 0);
+				pc.pickup(animationPanel, setSibling: 0);
+				pc.drop(dealStack, animated: false);
 			}
 		} while (!done);
 	}
@@ -1768,7 +1768,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			if (currIndex != closestIndex)
 			{
 				Tools.Swap(handStack.cards, currIndex, closestIndex);
-				handStack.updateCards(except: card);
+				handStack.updateCards(skipCard: card);
 			}
 		}
 	}

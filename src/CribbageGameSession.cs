@@ -280,42 +280,42 @@ public class CribbageGameSession : GameSession
 		return scoreDiff;
 	}
 
-	public float score15(bool whilePegging, bool muggins)
+	public float score15(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePts15;
 		trackScoreStats(whilePegging, muggins, scorePts);
 		return scorePts;
 	}
 
-	public float score31(bool whilePegging, bool muggins)
+	public float score31(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePts31;
 		trackScoreStats(whilePegging, muggins, scorePts);
 		return scorePts;
 	}
 
-	public float scoreLastCard(bool whilePegging, bool muggins)
+	public float scoreLastCard(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePtsLastCard;
 		trackScoreStats(whilePegging, muggins, scorePts);
 		return scorePts;
 	}
 
-	public float scorePair(bool whilePegging, bool muggins)
+	public float scorePair(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePtsPair;
 		trackScoreStats(whilePegging, muggins, scorePts);
 		return scorePts;
 	}
 
-	public float scoreTriple(bool whilePegging, bool muggins)
+	public float scoreTriple(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePtsTriple;
 		trackScoreStats(whilePegging, muggins, scorePts);
 		return scorePts;
 	}
 
-	public float scoreQuad(bool whilePegging, bool muggins)
+	public float scoreQuad(bool whilePegging = true, bool muggins = false)
 	{
 		float scorePts = scorePtsQuad;
 		trackScoreStats(whilePegging, muggins, scorePts);

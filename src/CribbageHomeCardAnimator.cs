@@ -199,13 +199,13 @@ public class CribbageHomeCardAnimator : MonoBehaviour
     private Sprite getSpriteForCard(int valIndex, int suitIndex)
     {
         switch (suitIndex) {
-            case (int)Card.Suits.Clubs:
+            case (int)Card.Suit.Clubs:
                 return this.spriteC[valIndex];
-            case (int)Card.Suits.Diamonds:
+            case (int)Card.Suit.Diamonds:
                 return this.spriteD[valIndex];
-            case (int)Card.Suits.Hearts:
+            case (int)Card.Suit.Hearts:
                 return this.spriteH[valIndex];
-            case (int)Card.Suits.Spades:
+            case (int)Card.Suit.Spades:
                 return this.spriteS[valIndex];
             default:
                 return null;

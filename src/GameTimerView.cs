@@ -377,7 +377,7 @@ public class GameTimerView : MonoBehaviour {
         return timer.transform.position;
     }
 
-    public float setScore(float newScore, bool animated, string reason = "") {
+    public float setScore(float newScore, bool animated = false, string reason = "") {
         return setScore(newScore, animated, Vector3.zero, reason);
     }
 
@@ -500,7 +500,7 @@ public class GameTimerView : MonoBehaviour {
     }
 
 
-    protected void spawnScoreDeltaEffect(float delta, Vector3 fromPos, string reason) {
+    protected void spawnScoreDeltaEffect(float delta, Vector3 fromPos, string reason = "") {
         //this one spawns in 1 big graphic...
 
         string content = "";

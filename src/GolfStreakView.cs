@@ -36,7 +36,7 @@ public class GolfStreakView : MonoBehaviour
         streakLabel.text = "-";
     }
 
-    public void setStreak(int newStreak, bool animated)
+    public void setStreak(int newStreak, bool animated = true)
     {
         streak = newStreak;
         

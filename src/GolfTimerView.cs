@@ -27,7 +27,7 @@ public class GolfTimerView : GameTimerView
         prefabPool.warmup(streakPrefab, 3);
     }
 
-    public void setScoreWithStackBonus(float newScore, Vector3 startPos, int bonusIndex, bool sideMove)
+    public void setScoreWithStackBonus(float newScore, Vector3 startPos, int bonusIndex, bool sideMove = false)
     {
         // Equal scores spawn no effect and no collection, so a zero bonus adds nothing.
         if (Mathf.Abs(currentScore - newScore) < Mathf.Epsilon)

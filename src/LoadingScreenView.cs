@@ -54,7 +54,7 @@ public class LoadingScreenView : MonoBehaviour
     }
 
     // Returns expected hide time
-    public static float Hide (bool animated)
+    public static float Hide (bool animated = true)
     {
         if (Instance != null) {
             return Instance.hideInstance (animated);

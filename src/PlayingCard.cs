@@ -258,7 +258,7 @@ public partial class PlayingCard : MonoBehaviour, IBeginDragHandler, IPointerEnt
     public void setOrigin(CardStack stack) {
         originStack = stack;
     }
-    public void showFace(bool animated, bool yaxis = false, bool ccw = false, float delay = 0f) {
+    public void showFace(bool animated = true, bool yaxis = false, bool ccw = false, float delay = 0f) {
         if(faceUp) {
             return;
         }
@@ -284,7 +284,7 @@ public partial class PlayingCard : MonoBehaviour, IBeginDragHandler, IPointerEnt
             updateShadow();
         }
     }
-    public void hideFace(bool animated, bool yaxis = false, bool ccw = false, float delay = 0f) {
+    public void hideFace(bool animated = false, bool yaxis = false, bool ccw = false, float delay = 0f) {
         if(!faceUp) {
             return;
         }

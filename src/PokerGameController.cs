@@ -1,4 +1,3 @@
-using Analytics = Tools.Analytics;
 using System.Collections;
 using System.Collections.Generic;
 using System;

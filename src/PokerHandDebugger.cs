@@ -36,7 +36,7 @@ public class PokerHandDebugger : MonoBehaviour {
         // Card keys are indexed 0..size-1; a missing card falls back to Two of Clubs rather than
         // failing, so a stale size still yields that many cards.
         for (int i = 0; i < bestHandSizeToday; i++) {
-            int cardSuit  = PlayerPrefs.GetInt ("Poker_TopHandToday_S" + i.ToString(), (int)Card.Suit.Club);
+            int cardSuit  = PlayerPrefs.GetInt ("Poker_TopHandToday_S" + i.ToString(), (int)Card.Suit.Clubs);
             int cardValue = PlayerPrefs.GetInt ("Poker_TopHandToday_V" + i.ToString(), (int)Card.Value.Two);
             bestHandToday.Add (new Card ((Card.Value)cardValue, (Card.Suit)cardSuit));
         }
@@ -47,7 +47,7 @@ public class PokerHandDebugger : MonoBehaviour {
         bestHandSizeAlltime = PlayerPrefs.GetInt ("Poker_TopHandSizeAlltime", bestHandSizeAlltime);
         bestHandAlltime.Clear ();
         for (int i = 0; i < bestHandSizeAlltime; i++) {
-            int cardSuit  = PlayerPrefs.GetInt ("Poker_TopHandAlltime_S" + i.ToString(), (int)Card.Suit.Club);
+            int cardSuit  = PlayerPrefs.GetInt ("Poker_TopHandAlltime_S" + i.ToString(), (int)Card.Suit.Clubs);
             int cardValue = PlayerPrefs.GetInt ("Poker_TopHandAlltime_V" + i.ToString(), (int)Card.Value.Two);
             bestHandAlltime.Add (new Card ((Card.Value)cardValue, (Card.Suit)cardSuit));
         }

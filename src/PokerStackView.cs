@@ -54,7 +54,7 @@ public class PokerStackView : MonoBehaviour {
         StartCoroutine(Anims.localMove(flare, Vector3.up * flareDist.x, Vector3.up * flareDist.y, flareTime, 0, flareMode));
     }
 
-    public void enableActiveArrow(bool enabled, bool animated) {
+    public void enableActiveArrow(bool enabled, bool animated = true) {
         this.isHoldActive = enabled;
         
         if (!animated) {

@@ -473,7 +473,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
             int solved = 0;
             // The simulator works on the deck model, so a rejection here only reshuffles the model
             // and skips the trial layout.
-            simulator.checkDeckSolvable(game.drawCards, deck, ref moves, ref solved);
+            simulator.checkDeckSolvable(game.drawCards, deck, out moves, out solved);
 
             // With game.minDeckMoves or game.minCardsSolved at 0 or below this test can never
             // reject, and only the dead-deck check can force a reshuffle.

@@ -940,7 +940,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 			// the run settles in order.
 			foreach (var c in dragStack.cards) {
 				c.setDropHeight(offset);
-				c.drop(null, true, delay, inPlayPanel.transform, suppressSound: false);
+				c.drop(null, true, delay, inPlayPanel.transform);
 				c.disableDropHeight();
 				offset += inc;
 				delay += dropCardDelay;
@@ -958,7 +958,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 	void moveCard(PlayingCard card, CardStack fromStack, CardStack toStack, float delay = 0f, bool scoreCard = true) {
 		fromStack.removeCard(card, false);
 		toStack.addCard(card, false);
-		card.drop(toStack, true, delay, null, suppressSound: false);
+		card.drop(toStack, true, delay, null);
 		if (scoreCard) {
 			scoreCardDrop(card.model, fromStack, toStack);
 		}
@@ -969,7 +969,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		toStack.addStack(moveStack, false);
 		float delay = 0;
 		foreach (var card in moveStack.cards) {
-			card.drop(toStack, true, delay, inPlayPanel.transform, suppressSound: false);
+			card.drop(toStack, true, delay, inPlayPanel.transform);
 			delay += dropCardDelay;
 
 			if (scoreCard) {
@@ -1078,7 +1078,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 							midStack.addCard(stackCard, true, true);
 							stackCard.pickup(inPlayPanel.transform, 1);
 							// suppress sound in drop below
-							stackCard.drop(midStack, true, 0, null, suppressSound: true);
+							stackCard.drop(midStack, true, 0, null);
 							inputDelay(inputStepDelay);
 							yield return new WaitForSeconds(solveCardDelay);
 						}
@@ -1095,7 +1095,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 				stack.addCard(card);
 				card.pickup(inPlayPanel.transform, 1);
 				// suppress sound in drop below
-				card.drop(stack, true, 0, null, suppressSound: true);
+				card.drop(stack, true, 0, null);
 
 				cardIndex -= 1;
 				audioModel.PlayPitched(audioModel.placeCard, steps);
@@ -1129,7 +1129,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 						stack.addCard(dstowCard);
 						dstowCard.pickup(inPlayPanel.transform, 1);
 						// suppress sound in drop below
-						dstowCard.drop(stack, true, 0, null, suppressSound: true);
+						dstowCard.drop(stack, true, 0, null);
 
 						audioModel.PlayPitched(audioModel.placeCard, steps);
 						AudioModel.TriggerImpact(AudioModel.Impact.Light);
@@ -1144,7 +1144,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 			AudioModel.TriggerImpact(AudioModel.Impact.Light);
 			card.pickup(inPlayPanel.transform, 1);
 			// suppress sound in drop below
-			card.drop(toStack, true, 0, null, suppressSound: true);
+			card.drop(toStack, true, 0, null);
 
 			inputDelay(inputStepDelay);
 			yield return new WaitForSeconds(solveCardDelay);
@@ -1180,7 +1180,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		float delay = 0;
 		foreach (var card in moveStack.cards) {
 			card.pickup(inPlayPanel.transform, 0);
-			card.drop(fromStack, true, delay, null, suppressSound: false);
+			card.drop(fromStack, true, delay, null);
 			delay += dropCardDelay;
 		}
 		fromStack.updateCards(0, true);
@@ -1556,7 +1556,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		if (MultiplayerModel.IsMatchInProgress()) {
 			TransitionView.ShowBlocker(transitionColor, () => {
 				MultiplayerModel.ReportScore(Mathf.RoundToInt(solGame.score));
-			}, skillzLogo: true);
+			}, true);
 		} else {
 			TransitionView.LoadScene(true, AppModel.HomeScene, Colors.black());
 		}

@@ -1,0 +1,57 @@
+using UnityEngine;
+using UnityEngine.UI;
+using static Scenes.SceneKit;
+
+namespace Scenes
+{
+    /// <summary>The home screen: the active variant's panels, the Play buttons, the audio panel.</summary>
+    public static class HomeScene
+    {
+        public static void Build()
+        {
+            Persistent();
+            Transform canvas = Canvas();
+            HomeScreenController home = new GameObject("HomeScreenController").AddComponent<HomeScreenController>();
+
+            HomeAudioModel audio = Add<HomeAudioModel>("HomeAudioModel", canvas);
+            audio.cardArrive = Sound("cardArrive", audio.transform);
+            audio.cubeSpin = Sound("cubeSpin", audio.transform);
+            audio.cubeSpinDone = Sound("cubeSpinDone", audio.transform);
+            audio.buttonShow = Sound("buttonShow", audio.transform);
+            audio.buttonTap = Sound("buttonTap", audio.transform);
+            audio.music = Sound("music", audio.transform);
+            home.audioModel = audio;
+
+            home.klondikePanels = new[] { Label("KlondikeTitle", canvas, "Klondike", 0, 800).gameObject };
+            home.spiderPanels = new[] { Label("SpiderTitle", canvas, "Spider", 0, 800).gameObject };
+            home.pyramidPanels = new[] { Label("PyramidTitle", canvas, "Pyramid", 0, 800).gameObject };
+            home.freecellPanels = new[] { Label("FreecellTitle", canvas, "Freecell", 0, 800).gameObject };
+            home.triPeaksPanels = new[] { Label("TriPeaksTitle", canvas, "TriPeaks", 0, 800).gameObject };
+            home.golfPanels = new[] { Label("GolfTitle", canvas, "Golf", 0, 800).gameObject };
+            home.blitz21Panels = new[] { Label("Blitz21Title", canvas, "Blitz 21", 0, 800).gameObject };
+            home.oneSolitarePanels = new[] { Label("OneSolitaireTitle", canvas, "One Solitaire", 0, 800).gameObject };
+
+            home.soloPanel = Obj("SoloPanel", canvas, 0, 0, 1080, 1400);
+            Transform solo = home.soloPanel.transform;
+            Btn("PlayCurrent", solo, home.PlayCurrent, 0, 500);
+            Btn("PlayKlondike", solo, home.PlayKlondike, -250, 300);
+            Btn("PlaySpider", solo, home.PlaySpider, 0, 300);
+            Btn("PlayFreecell", solo, home.PlayFreecell, 250, 300);
+            Btn("PlayPyramid", solo, home.PlayPyramid, -250, 150);
+            Btn("PlayGolf", solo, home.PlayGolf, 0, 150);
+            Btn("PlayTriPeaks", solo, home.PlayTriPeaks, 250, 150);
+            Btn("PlayBlitz21", solo, home.PlayBlitz21, -250, 0);
+            Btn("PlayPoker", solo, home.PlayPoker, 0, 0);
+            Btn("PlayCribbage", solo, home.PlayCribbage, 250, 0);
+            home.multiplayerPanel = Obj("MultiplayerPanel", canvas, 0, 0, 1080, 1400);
+            Btn("PlayMultiplayer", home.multiplayerPanel.transform, home.PlayMultiplayer, 0, 500);
+
+            home.audioPanel = Audio(canvas, audio);
+
+            home.overlayBGParent = Obj("OverlayBG", canvas, 0, 0, 1080, 1920);
+            home.overlayBG = Img("OverlayBGImage", home.overlayBGParent.transform, 0, 0, 1080, 1920);
+            home.overlayFGParent = Obj("OverlayFG", home.overlayBGParent.transform, 0, 0, 1080, 1920);
+            home.overlayFG = new[] { Img("OverlayLogo", home.overlayFGParent.transform, 0, 0, 400, 400) };
+        }
+    }
+}
