@@ -59,7 +59,7 @@ public static class Host
             Vector3 to = Target(w[2]);
             Pointer(from.transform.position, true);
             foreach (IBeginDragHandler h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(new PointerEventData(null));
-            Engine.Step();
+            Engine.Run(0.4f);
             Pointer(to, true);
             foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(new PointerEventData(null));
             Engine.Step();
@@ -138,6 +138,8 @@ public static class Host
             string text = g.GetComponent<Text>()?.text ?? g.GetComponent<TMP_Text>()?.text;
             Graphic gr = (Graphic)g.GetComponent<Text>() ?? g.GetComponent<TMP_Text>();
             if (!string.IsNullOrEmpty(text) && gr.enabled && Alpha(g) > 0.01f) sb.AppendLine(g.name + ": " + text.Replace('\n', ' '));
+            AudioSource a = g.GetComponent<AudioSource>();
+            if (a != null && a.isPlaying) sb.AppendLine("(sound " + g.name + " playing, volume " + a.volume.ToString("0.00", CultureInfo.InvariantCulture) + ")");
             Button b = g.GetComponent<Button>();
             if (b != null && b.enabled && b.interactable && Alpha(g) > 0.01f) sb.AppendLine("[" + g.name + "]");
         }

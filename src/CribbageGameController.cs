@@ -514,6 +514,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		resetStackCards(dragStack);
 		resetStackCards(drawStack);
 		resetStackCards(doneStack);
+		resetStackCards(flopStack);
 		// Every visible card is returned face down to the deal stack, which is then sorted to
 		// match the freshly shuffled deck before dealing.
 		dealStack.sortToDeck(deck);
@@ -827,6 +828,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		}
 
 		solver.prepareHandCounting(handStack, flopStack.topCard(false), false);
+		game.markCount();
 
 		handSummaryView.gameObject.Activate();
 		handSummaryView.reset();
@@ -921,6 +923,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		// The last argument is true for the crib and false for the hand, letting the solver score
 		// crib rules differently.
 		solver.prepareHandCounting(handStack, flopStack.topCard(false), true);
+		game.markCount();
 
 		handSummaryView.reset();
 		handSummaryView.setModeScoringCrib();
@@ -1142,9 +1145,9 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 			else
 			{
 				handSummaryView.hide();
-				// A new round is dealt only while the draw stack has cards; otherwise the game
-				// finishes.
-				if (drawStack.numCards() > 0)
+				// A new round is dealt until the last stage; the stock keeps 3 cards after round 4
+				// when the starter is reused, which is not enough for a fifth round.
+				if (game.stage < game.stageMax)
 				{
 					StartCoroutine(finishRound());
 				}
@@ -1171,7 +1174,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		}
 
 		handSummaryView.hide();
-		if (drawStack.numCards() > 0) StartCoroutine(finishRound());
+		if (game.stage < game.stageMax) StartCoroutine(finishRound());
 		else StartCoroutine(finishGame());
 	}
 
@@ -2295,6 +2298,7 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		{
 			case State.CountingCrib:
 			case State.MugginsCrib:
+				game.undoCount();
 				// Undo from crib puts handStack back into cpuStack face down before recounting,
 				// because beginCountingCrib moves the hand out and cpuStack in again.
 				for (int i = handStack.cards.Count - 1; i >= 0; i--)
@@ -2307,12 +2311,13 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 				break;
 			case State.CountingHand:
 			case State.MugginsHand:
+				game.undoCount();
 				StartCoroutine(beginCountingHand());
 				reselect = true;
 				break;
 			case State.DiscardingCrib:
 				//cant undo the initial discard state
-				if (drawStack.numCards() > 0)
+				if (game.stage < game.stageMax)
 					StartCoroutine(finishRound());
 				else
 					StartCoroutine(finishGame());

@@ -461,6 +461,26 @@ public class CribbageGameSession : GameSession
 		return (score - beforeScore);
 	}
 
+	private float countScore, countBase, countHands;
+
+	/// <summary>
+	/// Keeps the tallies at the start of a hand or crib count, so that undoing the count takes
+	/// back the points it claimed before the same combinations can be claimed again.
+	/// </summary>
+	public void markCount()
+	{
+		countScore = score;
+		countBase = scoreBase;
+		countHands = scoreHands;
+	}
+
+	public void undoCount()
+	{
+		score = countScore;
+		scoreBase = countBase;
+		scoreHands = countHands;
+	}
+
 	public void scoreStrike()
 	{
 		strikes++;

@@ -999,10 +999,10 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
 						// A covered card may still be a drop target when the dragged card is
 						// itself the only card covering it, since removing the pair uncovers it.
-						// Exactly one of the two lower stacks must hold the dragged card and the
-						// other must be empty.
-						if((topStackLower == card && topStackLower2 == null) ||
-							(topStackLower2 == card && topStackLower == null))
+						// The dragged card has left its stack for the drag stack, so one of the two
+						// lower stacks must be its parent stack and the other must be empty.
+						if((stackLower == card.parentStack && topStackLower2 == null) ||
+							(stackLower2 == card.parentStack && topStackLower == null))
 						{
 							allowForAdjacentDrop = true;
 						}
@@ -1127,9 +1127,8 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 
 		if (hoverStack != null && hoverStack != card.parentStack)
 		{
-			// topCard(true) takes the target's top card off its stack. That card is then moved
-			// only when it pairs with the dragged card.
-			PlayingCard topCard = hoverStack.topCard(true);
+			// The target's top card is left on its stack; pairCards takes it off only when it pairs.
+			PlayingCard topCard = hoverStack.topCard();
 			if(canPairCards(card, topCard))
 			{
 				// dropCard already adds topCard to the drag stack, and pairCards adds it again.
@@ -1595,6 +1594,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 				break;
 			case UndoAction.RedrawWaste:
 				solGame.undoScore(undoScore);
+				solGame.undoRedraw();
 				undoRedraw();
 				break;
 			case UndoAction.MoveStack:

@@ -9,10 +9,14 @@ public class SharedSignalsInitializer : MonoBehaviour
         if(!GlobalContext.IsInitialized)
         {
             var gameConfig = AppModel.ActiveConfig;
-            // For any other config nothing is registered, and signal invokes will throw.
+            // Every other config gets the common signals (One Solitaire's add its countdown).
             if (gameConfig == AppModel.GameConfig.Freecell)
             {
                 GlobalContext.RegisterSignals(new FreecellSignals());
+            }
+            else
+            {
+                GlobalContext.RegisterSignals(gameConfig == AppModel.GameConfig.OneSolitaire ? new OneSolitaire.OneSolitaireSignals() : new SignalContextCommon());
             }
         }
 

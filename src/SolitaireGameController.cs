@@ -572,7 +572,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         // Same dealing pattern as the trial deal, now animated: each stack gets its face-up card
         // in pass x, and the face-down cards are the ones added on later passes.
         for (int x = 0; x < tableStacks.Length; x++) {
-            PlayingCard firstCard = drawStack.topCard();
+            PlayingCard firstCard = drawStack.topCard(true);
             if (firstCard != null) {
                 firstCard.showFace(true, true, true);
                 tableStacks[x].addCard(firstCard, true);
@@ -583,7 +583,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
                 yield return drawWait;
             }
             for (int y = x+1; y < tableStacks.Length; y++) {
-                PlayingCard topCard = drawStack.topCard();
+                PlayingCard topCard = drawStack.topCard(true);
                 if (topCard != null) {
                     topCard.hideFace(false, false);
                     tableStacks[y].addCard(topCard, true);
@@ -762,7 +762,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         // relies on this count and not on num.
         for (int i = 0; i < num; i++)  //One at a time until the mode dictated number, or no more cards are available.
         {
-            PlayingCard card  = drawStack.topCard();
+            PlayingCard card  = drawStack.topCard(true);
             if (card == null) {
                 break;
             }
@@ -824,7 +824,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         float delay = 0.0f;
         for (int i = 0; i < num; i++)  //One at a time until the mode dictated number, or no more cards are available.
         {
-            PlayingCard card  = wasteStack.topCard();
+            PlayingCard card  = wasteStack.topCard(true);
             if (card == null) {
                 break;
             }
@@ -866,7 +866,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         bool finished = false;
         do
         {   
-            card = wasteStack.topCard();
+            card = wasteStack.topCard(true);
             if (card == null) {
                 finished = true;
                 break;

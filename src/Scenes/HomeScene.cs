@@ -10,6 +10,7 @@ namespace Scenes
         public static void Build()
         {
             Persistent();
+            new GameObject("Firebase").AddComponent<FirebaseInit>();
             Transform canvas = Canvas();
             HomeScreenController home = new GameObject("HomeScreenController").AddComponent<HomeScreenController>();
 
@@ -46,6 +47,7 @@ namespace Scenes
             home.multiplayerPanel = Obj("MultiplayerPanel", canvas, 0, 0, 1080, 1400);
             Btn("PlayMultiplayer", home.multiplayerPanel.transform, home.PlayMultiplayer, 0, 500);
 
+            Btn("TestAds", canvas, home.TestAds, 400, -850);
             home.audioPanel = Audio(canvas, audio);
 
             home.overlayBGParent = Obj("OverlayBG", canvas, 0, 0, 1080, 1920);

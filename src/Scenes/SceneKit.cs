@@ -27,12 +27,19 @@ namespace Scenes
             return Obj(name, parent, x, y, w, h).AddComponent<T>();
         }
 
-        /// <summary>An inactive template object, as a prefab is: it wakes only in its clones.</summary>
-        public static GameObject Prefab(string name, float w = 100, float h = 100)
+        static GameObject holder;
+
+        /// <summary>
+        /// A prefab whose clones wake at once, as Unity's do: an active object kept under an inactive
+        /// holder, so the template itself never wakes.
+        /// </summary>
+        public static GameObject Template(string name, float w = 100, float h = 100)
         {
-            GameObject go = Obj(name, null, 0, 0, w, h);
-            go.SetActive(false);
-            return go;
+            if (holder == null) {
+                holder = new GameObject("Prefabs");
+                holder.SetActive(false);
+            }
+            return Obj(name, holder.transform, 0, 0, w, h);
         }
 
         public static Text Label(string name, Transform parent, string text = "", float x = 0, float y = 0)
@@ -56,7 +63,9 @@ namespace Scenes
 
         public static Button Btn(string name, Transform parent, UnityAction onClick, float x = 0, float y = 0)
         {
-            Button b = Img(name, parent, x, y, 200, 80).gameObject.AddComponent<Button>();
+            Image img = Img(name, parent, x, y, 200, 80);
+            Button b = img.gameObject.AddComponent<Button>();
+            b.targetGraphic = img;
             if (onClick != null) b.onClick.AddListener(onClick);
             return b;
         }
@@ -68,9 +77,13 @@ namespace Scenes
             return s;
         }
 
+        /// <summary>An AudioSource with a blank clip; music loops.</summary>
         public static AudioSource Sound(string name, Transform parent)
         {
-            return Obj(name, parent).AddComponent<AudioSource>();
+            AudioSource a = Obj(name, parent).AddComponent<AudioSource>();
+            a.clip = new AudioClip();
+            a.loop = name.ToLower().Contains("music");
+            return a;
         }
 
         /// <summary>The root canvas of a scene, with the camera that looks at it.</summary>
@@ -96,14 +109,13 @@ namespace Scenes
             SingletonManager sm = new GameObject("SingletonManager").AddComponent<SingletonManager>();
             Transform popups = Canvas("PopupCanvas");
             sm.popupCanvas = popups.GetComponent<Canvas>();
-            GameObject tv = Prefab("TransitionView", Screen.width, Screen.height);
+            GameObject tv = Template("TransitionView", Screen.width, Screen.height);
             TransitionView view = tv.AddComponent<TransitionView>();
             view.canvasGroup = tv.AddComponent<CanvasGroup>();
             view.images = new[] { Img("Fill", tv.transform, 0, 0, Screen.width, Screen.height) };
             sm.transitionViewPerfab = view;
             new GameObject("GlobalContext").AddComponent<GlobalContext>().gameObject.AddComponent<SharedSignalsInitializer>();
             new GameObject("SkillzDelegate").AddComponent<TetherSkillzDelegateCommon>();
-            new GameObject("Firebase").AddComponent<FirebaseInit>();
         }
 
         /// <summary>The audio settings panel with the controls it redraws, and a Button to open it.</summary>

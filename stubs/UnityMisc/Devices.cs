@@ -11,26 +11,29 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
+        bool playing;
+
+        // The placeholder clips are silent and zero-length: a sound ends as it starts unless it loops.
+        public bool isPlaying => playing && loop;
 
         public void Play()
         {
-            isPlaying = true;
+            playing = clip != null;
         }
 
         public void PlayDelayed(float delay)
         {
-            isPlaying = true;
+            Play();
         }
 
         public void Pause()
         {
-            isPlaying = false;
+            playing = false;
         }
 
         public void Stop()
         {
-            isPlaying = false;
+            playing = false;
         }
     }
 
