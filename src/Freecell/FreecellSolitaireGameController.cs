@@ -326,7 +326,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 				pCard = dealStack.topCard();
 				if (pCard != null) {
 					pCard.showFace(true, true, true);
-					tableStacks[stackIndex].addCard(pCard);
+					tableStacks[stackIndex].addCard(pCard, true);
 					pCard.pickup(inPlayPanel.transform, 0);
 					pCard.drop(tableStacks[stackIndex], true, 0f);
 					pCard.allowRaycasts(true);
@@ -340,7 +340,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 			pCard = dealStack.topCard();
 			if (pCard != null) {
 				pCard.showFace(true, true, true);
-				tableStacks[x].addCard(pCard);
+				tableStacks[x].addCard(pCard, true);
 				pCard.pickup(inPlayPanel.transform, 0);
 				pCard.drop(tableStacks[x], true, 0f);
 				pCard.allowRaycasts(true);
