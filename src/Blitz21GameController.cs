@@ -36,6 +36,7 @@ private int undoStreakCount;
 private int undoBustCount;
 private int undoBustStackCount;
 private int undoStrikeCount;
+private int undoDiscardCount;
 
 public Button undoBtn;
 public Button endBtn;
@@ -334,6 +335,7 @@ public void requestDrawCardButton() {
 	}
 	else {
 		undoTrackDraw();
+		blitzTimerView.hideWild();
 		drawCards();
 		updateCardsMoved();
 	}
@@ -364,7 +366,7 @@ private int drawCards() {
 	}
 	else {
 		// The previous waste top is either sent to the done stack or left under the new card but
-		// locked; both count as a discard.
+		// locked; both count as a discard, a locked card only the first time it is covered.
 		if (discardWasteCards) {
 			PlayingCard discardCard = wasteStack.topCard();
 			if (discardCard != null) {
@@ -376,7 +378,7 @@ private int drawCards() {
 		}
 		else {
 			PlayingCard wasteCard = wasteStack.topCard(false);
-			if (wasteCard != null) {
+			if (wasteCard != null && wasteCard.moveable) {
 				wasteCard.setMoveable(false, true);
 				game.discards++;
 			}
@@ -430,10 +432,10 @@ private void undoDrawCards() {
 	}
 	else {
 		// Relayout of the waste stack happens before its new top is unlocked, reversing the lock
-		// set when it was covered.
+		// this draw set when it covered it.
 		wasteStack.updateCards(0, true);
 		discardCard = wasteStack.topCard(false);
-		if (discardCard != null) {
+		if (discardCard != null && game.discards > undoDiscardCount) {
 			discardCard.setMoveable(true);
 			game.discards--;
 		}
@@ -911,6 +913,7 @@ private void undoTrackDraw() {
 
 	undoScore = game.score;
 	undoStreakCount = game.streak;
+	undoDiscardCount = game.discards;
 }
 
 private void undoTrackMoveCard(PlayingCard card) {
@@ -1111,9 +1114,9 @@ private void updateSolver() {
 		return;
 	}
 
-	// Remaining counts every card not cleared or discarded: table stacks, draw stack and waste
-	// stack.
-	game.remaining = tableStacks.Sum(stack => stack.numCards()) + drawStack.numCards() + wasteStack.numCards();
+	// Remaining counts every card not cleared or discarded: table stacks, draw stack and the waste
+	// cards not locked as discards.
+	game.remaining = tableStacks.Sum(stack => stack.numCards()) + drawStack.numCards() + wasteStack.cards.Count(card => card.moveable);
 	// Strikes are checked before the solver so a bust that reaches the limit ends the game even if
 	// moves remain.
 	if (game.strikes >= game.strikeMax) {
