@@ -333,8 +333,8 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
     }
 
     public void shuffleAndDeal() {
-        // Reshuffles the model deck before the cards are pulled back and sorted to it.
-        deck.shuffle(1, -1);
+        // Reshuffles the 78-card model deck before the cards are pulled back and sorted to it.
+        deck.shuffle(0, -1);
         resetAllCards();
         StartCoroutine(delayedDeal(0));
     }
@@ -1269,7 +1269,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
             inputPause();
             timerPause();
             timerView.spawnGameComplete();
-            confirmEndGame(1);
+            confirmEndGame(3);
         } else if (solver.checkGameCanAutoSolve()) {
             inputPause();
             timerPause();
@@ -1333,8 +1333,8 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
     }
 
     /// <summary>
-    /// Reason codes: 0 timeout, 1 last run cleared, 2 end button, 3 auto-finish; any other value is
-    /// shown as unknown.
+    /// Reason codes: 0 timeout, 1 no moves, 2 end button, 3 solved (last run cleared or auto-finish);
+    /// any other value is shown as unknown.
     /// </summary>
     public void confirmEndGame(int reasonCode) { //called by timeout (0), no moves (1), button (2), solved (3)
         // Several paths can end the round at once (timeout, last run, auto-finish); only the first
