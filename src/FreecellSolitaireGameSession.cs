@@ -41,7 +41,7 @@ public class FreecellSolitaireGameSession : GameSession
 
   public void addSolitaireParams(float paramRoundTime, float paramScorePtsFoundationPerValue, float paramScorePtsFoundationPerFace, float paramScorePtsTableToFoundation, float paramScorePtsFreeToFoundation, float paramScorePtsCardUnlock, float paramScorePtsTimeRemain)
   {
-      roundTimeDefault           = paramRoundTime                     > 0  ? paramRoundTime                     : roundTimeDefault;
+      roundTime = roundTimeDefault = paramRoundTime                     > 0  ? paramRoundTime                     : roundTimeDefault;
       scorePtsFoundationPerValue = paramScorePtsFoundationPerValue    >= 0 ? paramScorePtsFoundationPerValue    : scorePtsFoundationPerValueDefault;
       scorePtsFoundationPerFace  = paramScorePtsFoundationPerFace     >= 0 ? paramScorePtsFoundationPerFace     : scorePtsFoundationPerFaceDefault;
       scorePtsTableToFoundation  = paramScorePtsTableToFoundation     >= 0 ? paramScorePtsTableToFoundation     : scorePtsTableToFoundationDefault;

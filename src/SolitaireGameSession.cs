@@ -50,9 +50,8 @@ public class SolitaireGameSession : GameSession
            float paramScorePtsTableToFoundation, float paramScorePtsWasteToFoundation, float paramScorePtsWasteToTable,
            float paramScorePtsTableFlip, float paramScorePtsWasteToHand, float paramScorePtsTimeRemain, int paramFreeRedraws, int paramMinCardsSolved, int paramMinDeckMoves) {
         drawCards = (paramDrawCards > 0) ? paramDrawCards : drawCardsDefault;
-        // Unlike the pyramid session, this sets roundTimeDefault rather than roundTime. roundTime
-        // takes the value only when setDefaultParams runs.
-        roundTimeDefault = (paramRoundTime > 0) ? paramRoundTime : roundTimeDefault;
+        // Sets the round being played too, as the pyramid session does.
+        roundTime = roundTimeDefault = (paramRoundTime > 0) ? paramRoundTime : roundTimeDefault;
         scorePtsFoundationPerValue = paramScorePtsFoundationPerValue >= 0 ? paramScorePtsFoundationPerValue : scorePtsFoundationPerValueDefault;
         scorePtsFoundationPerFace = paramScorePtsFoundationPerFace >= 0 ? paramScorePtsFoundationPerFace : scorePtsFoundationPerFaceDefault;
         scorePtsTableToFoundation = paramScorePtsTableToFoundation >= 0 ? paramScorePtsTableToFoundation : scorePtsTableToFoundationDefault;

@@ -32,8 +32,7 @@ public class SpiderSolitaireGameSession : GameSession
            float paramScorePtsTableFlip, float paramScorePtsTimeRemain, float paramScorePtsUndoFlipCost)
     {
         suits = paramSuits > 0 ? paramSuits : suitsDefault;
-        // As in the classic session, only roundTimeDefault is set here.
-        roundTimeDefault = (paramRoundTime > 0) ? paramRoundTime : roundTimeDefault;
+        roundTime = roundTimeDefault = (paramRoundTime > 0) ? paramRoundTime : roundTimeDefault;
         scorePtsSolvedStack = paramScorePtsSolvedStack >= 0 ? paramScorePtsSolvedStack : scorePtsSolvedStackDefault;
         scorePtsGameDone = paramScorePtsGameDone >= 0 ? paramScorePtsGameDone : scorePtsGameDoneDefault;
         scorePtsTableFlip = paramScorePtsTableFlip >= 0 ? paramScorePtsTableFlip : scorePtsTableFlipDefault;
