@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -15,12 +16,13 @@ public static class Host
     public static int Main(string[] args)
     {
         string scene = null;
+        realTime = true;
         for (int i = 0; i < args.Length; i++) {
             if (args[i] == "--seed") UnityEngine.Random.InitState(int.Parse(args[++i]));
             else scene = args[i];
         }
         SceneManager.LoadScene(scene ?? AppModel.HomeScene);
-        Engine.Run(1f);
+        Frames(1f);
         Console.WriteLine("Commands: click NAME | tap STACK[:i] | drag STACK[:i] TARGET | type NAME TEXT | slide NAME VALUE | wait SECONDS | show | quit");
         string line;
         while (!Engine.Quit && (line = Console.ReadLine()) != null) {
@@ -63,6 +65,7 @@ public static class Host
             Pointer(to, true);
             foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(new PointerEventData(null));
             Engine.Step();
+            Engine.Step(); // the finger rests on the target a frame before it lifts (a drop aims by the last frame's motion)
             foreach (IEndDragHandler h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(new PointerEventData(null));
             Input.simulatedMouseDown = false;
             break;
@@ -80,7 +83,7 @@ public static class Host
             break;
         }
         case "wait":
-            Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture));
+            Frames(float.Parse(w[1], CultureInfo.InvariantCulture));
             return Engine.Quit ? "" : "ok";
         case "show":
             return Show();
@@ -89,6 +92,18 @@ public static class Host
         }
         Engine.Run(1f);
         return "ok";
+    }
+
+    // Web requests take real time, frames simulated time: in the player's host (not in tests) the first second of
+    // the start and of each `wait` also passes in real time, so that replies can arrive.
+    static bool realTime;
+
+    static void Frames(float seconds)
+    {
+        for (float t = 0; t < seconds - 1e-4f && !Engine.Quit; t += Engine.FrameStep) {
+            Engine.Step();
+            if (realTime && t < 1f) Thread.Sleep((int)(Engine.FrameStep * 1000));
+        }
     }
 
     static void Pointer(Vector3 world, bool down)
@@ -119,6 +134,8 @@ public static class Host
 
     static Vector3 Target(string spec)
     {
+        string[] xy = spec.Split(',');
+        if (xy.Length == 2) return new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
         CardStack s = Stack(spec);
         if (s != null && s.cards.Count > 0) return s.cards[s.cards.Count - 1].transform.position;
         GameObject g = Find(spec) ?? throw new Exception("no target " + spec);
@@ -140,6 +157,8 @@ public static class Host
             if (!string.IsNullOrEmpty(text) && gr.enabled && Alpha(g) > 0.01f) sb.AppendLine(g.name + ": " + text.Replace('\n', ' '));
             AudioSource a = g.GetComponent<AudioSource>();
             if (a != null && a.isPlaying) sb.AppendLine("(sound " + g.name + " playing, volume " + a.volume.ToString("0.00", CultureInfo.InvariantCulture) + ")");
+            PageControl pc = g.GetComponent<PageControl>();
+            if (pc != null) sb.AppendLine(g.name + ": " + string.Concat(pc.GetComponentsInChildren<Image>().Select(i => i.color.Equals(pc.activePageColor) ? "*" : "o")));
             Button b = g.GetComponent<Button>();
             if (b != null && b.enabled && b.interactable && Alpha(g) > 0.01f) sb.AppendLine("[" + g.name + "]");
         }

@@ -160,6 +160,8 @@ namespace Scenes
             s.pageControl = Add<PageControl>("HelpDots", go.transform, 0, -850, 300, 40);
             s.pageControl.pagePrefab = Template("HelpDot", 20, 20);
             s.pageControl.pagePrefab.AddComponent<Image>();
+            s.pageControl.activePageColor = new Color(1, 1, 1, 1);
+            s.pageControl.inactivePageColor = new Color(1, 1, 1, 0.4f);
             v.pages = new InstructionPage[texts.Length];
             for (int i = 0; i < texts.Length; i++) {
                 InstructionPage p = v.pages[i] = Add<InstructionPage>("HelpPage" + i, s.content, i * 1000, 0, 1000, 1600);
