@@ -378,7 +378,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 	private int drawCards(int num) {
 		int drawn = 0;
 		for (int i = 0; i < num; i++) {
-			PlayingCard newCard = drawStack.topCard();
+			PlayingCard newCard = drawStack.topCard(true);
 			if (newCard == null) break;
 			wasteStack.addCard(newCard, true);
 			drawn++;
@@ -430,7 +430,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 	private void undoDrawCards(int num) {
 		int undrawn = 0;
 		for (int i = 0; i < num; i++) {
-			PlayingCard newCard = wasteStack.topCard();
+			PlayingCard newCard = wasteStack.topCard(true);
 			if (newCard == null) break;
 			drawStack.addCard(newCard, false);
 			undrawn++;
@@ -557,7 +557,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 			helpView.gameObject.SetActive(false);
 		}
 
-		golfTimerView.setScore(0);
+		golfTimerView.setScore(0f, false);
 		setRoundTime(game.roundTime);
 		timerReset();
 	}

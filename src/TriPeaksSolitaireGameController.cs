@@ -717,9 +717,9 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
         else if (card.parentStack.type == CardStack.StackType.Table)
         {
             // Only the top card of a table stack can be played, and taps on covered cards are
-            // ignored silently. Cards still covered from below are locked by updateCardsMoveable,
-            // which stops taps from reaching here.
-            if (card.parentStack.isTop(card))
+            // ignored silently. Cards still covered from below are locked (not moveable) by
+            // updateCardsMoveable.
+            if (card.parentStack.isTop(card) && card.moveable)
             {
                 PlayingCard wasteCard = wasteStack.topCard();
                 if (canPairCards(card, wasteCard))

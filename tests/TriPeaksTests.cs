@@ -1,0 +1,68 @@
+using System.Linq;
+using UnityEngine.UI;
+using Xunit;
+using V = Card.Value;
+using S = Card.Suit;
+using static GolfSolitaireTests;
+
+public class TriPeaksTests
+{
+    static TriPeaksSolitaireGameController Start()
+    {
+        Play.Start("TriPeaks", 3, "FTUE_seen_TriPeaksSolitaire");
+        Play.Do("wait 4");
+        return Play.Find<TriPeaksSolitaireGameController>("TriPeaks");
+    }
+
+    [Fact]
+    public void ASeededDealPlaysThroughTheHost()
+    {
+        TriPeaksSolitaireGameController c = Start();
+        Assert.Equal(28, c.tableStacks.Length);
+        Assert.Equal(18, c.tableStacks.Take(18).Count(s => !s.cards[0].faceUp));
+        Assert.Equal("KD JS 7C 6D 2D 3C AS KC AD JH", string.Join(" ", Enumerable.Range(18, 10).Select(i => Cards("table" + i))));
+        Assert.Equal("AC", Cards("waste"));
+
+        Play.Do("tap table12");
+        Assert.Equal("##", Cards("table12"));
+        Assert.Equal("AC", Cards("waste"));
+        Assert.Equal(0, c.game.score);
+
+        Play.Do("tap table18");
+        Assert.Equal("AC KD", Cards("waste"));
+        Assert.Equal(50, c.game.score);
+
+        Play.Do("tap table24");
+        Play.Do("tap table22");
+        Assert.Equal("##", Cards("table13"));
+        Play.Do("tap table23");
+        Assert.Equal("2C", Cards("table13"));
+        Assert.Equal("4", Play.Find<Text>("Streak").text);
+    }
+
+    [Fact]
+    public void PeaksAndStreaksScoreBonuses()
+    {
+        TriPeaksSolitaireGameSession g = new TriPeaksSolitaireGameSession();
+        g.setDefaultParams();
+        g.resetScore();
+        int[] levels = Enumerable.Range(0, 12).Select(i => { g.scoreCard(); g.scoreStreak(out float d, out int l); return l; }).ToArray();
+        Assert.Equal(new[] { 0, 1, 0, 2, 0, 3, 0, 4, 0, 5, 6, 7 }, levels);
+        Assert.Equal(12 * 50 + 28 * 10, g.score);
+        g.resetScore();
+        Assert.Equal(new[] { 250f, 500, 750 + 250 }, Enumerable.Range(0, 3).Select(i => g.scoreStackClear()));
+
+        TriPeaksSolitaireGameController c = Start();
+        Put(c, c.tableStacks[3]);
+        Put(c, c.tableStacks[4]);
+        Put(c, c.tableStacks[0], new Card(V.Queen, S.Clubs));
+        Put(c, c.wasteStack, new Card(V.King, S.Hearts));
+        Play.Do("tap table0");
+        Assert.Equal(250 + 50, c.game.score);
+        Assert.Equal(1, c.game.solvedStacks);
+        Play.Do("click Undo");
+        Assert.Equal("QC", Cards("table0"));
+        Assert.Equal(0, c.game.score);
+        Assert.Equal(0, c.game.solvedStacks);
+    }
+}
