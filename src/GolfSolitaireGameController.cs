@@ -557,7 +557,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 			helpView.gameObject.SetActive(false);
 		}
 
-		golfTimerView.setScore(0f, false);
+		golfTimerView.setScore(0);
 		setRoundTime(game.roundTime);
 		timerReset();
 	}
