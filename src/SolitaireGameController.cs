@@ -159,6 +159,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         if (isOneSoliatireOverride && !GlobalContext.IsInitialized) {
             GlobalContext.RegisterSignals(new OneSolitaire.OneSolitaireSignals());
         }
+        GlobalContext.BindSignals(this);  //The common dialogs' signals pause and resume play.
 
         Input.multiTouchEnabled = false;  //Don't catch multiple touch.
         Ads.Instance.reset();
@@ -290,7 +291,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
         timerView.spawnTimesUp();
         StartCoroutine(Anims.delay(gameEndDelay, () =>
         {
-            confirmEndGame((int)ScoreSummaryView.EndGameReason.Timeout);
+            confirmEndGame(0);  //confirmEndGame codes: 0 Timeout (the enum value would be NoMoves).
         }));
     }
        
@@ -354,6 +355,51 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
           endGameDialog.hide(false);
       }
       pauseGameDialog.hide(true);
+    }
+
+    //Signal buttons: a request pauses play while its dialog is up (only if play was running), resume restarts it.
+    [SimpleSignals.ListenTo(typeof(PauseGameSignal))]
+    public void OnPauseGameSignal() { signalPause(); }
+
+    [SimpleSignals.ListenTo(typeof(RequestSettingsSignal))]
+    public void OnRequestSettingsSignal() { signalPause(); }
+
+    [SimpleSignals.ListenTo(typeof(RequestHelpStepsSignal))]
+    public void OnRequestHelpStepsSignal() { signalPause(); }
+
+    [SimpleSignals.ListenTo(typeof(RequestEndGameSignal))]
+    public void OnRequestEndGameSignal() { signalPause(); }
+
+    private bool signalPaused;
+    private void signalPause()
+    {
+        if (isInputActive()) {
+            signalPaused = true;
+            inputPause();
+            timerPause();
+        }
+    }
+
+    [SimpleSignals.ListenTo(typeof(ResumeGameSignal))]
+    public void OnResumeGameSignal()
+    {
+        if (signalPaused) {
+            signalPaused = false;
+            inputStart();
+            timerStart();
+        }
+    }
+
+    [SimpleSignals.ListenTo(typeof(EndGameSignal))]
+    public void OnEndGameSignal()
+    {
+        signalPaused = false;
+        confirmEndGame(2);  //Given up.
+    }
+
+    private void OnDestroy()
+    {
+        GlobalContext.UnbindSignals(this);  //The signals outlive the scene.
     }
 
     /// <summary>
@@ -714,7 +760,7 @@ public class SolitaireGameController : TimedGameController, ICardGameDelegate, I
 
         //End game
         if (finished) {
-            confirmEndGame((int)ScoreSummaryView.EndGameReason.Complete);
+            confirmEndGame(3);  //3: Complete.
         }
     }
 

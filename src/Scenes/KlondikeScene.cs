@@ -11,7 +11,7 @@ namespace Scenes
     /// <summary>
     /// Klondike: the stock, waste and 4 foundations on top, 7 table columns below (the grids place
     /// them a card apart), the timer, the pause/end view, the score summary, the help, and the
-    /// Buttons Draw, Undo and EndGame.
+    /// Buttons Draw, Undo, EndGame and Pause (a SignalButton, with its pause dialog).
     /// </summary>
     public static class KlondikeScene
     {
@@ -21,9 +21,28 @@ namespace Scenes
 
         public static void Build()
         {
+            SolitaireGameController c = Board("Klondike");
+            Transform canvas = c.transform.parent;
+            Btn("EndGame", canvas, c.requestEndGame, 300, -880);
+            c.helpView = Help(canvas, () => c.viewHelp(), Rules, -450, -880);
+            WithSignal(Btn("Pause", canvas, null, -450, 880), "PauseGameSignal");
+            PauseDialog(canvas);
+        }
+
+        public static readonly string[] Rules = {
+            "Build the columns down in alternating colours; only a King goes to an empty column.",
+            "Build each foundation up by suit from the Ace. Tap the stock to draw three; tap a card to send it home.",
+        };
+
+        /// <summary>
+        /// The game both Klondike variants share: the controller (named after the scene), its audio,
+        /// timer, cards and stacks, the Buttons Draw and Undo, the pause/end view and the score summary.
+        /// </summary>
+        public static SolitaireGameController Board(string name)
+        {
             Persistent();
             Transform canvas = Canvas();
-            SolitaireGameController c = Add<SolitaireGameController>("Klondike", canvas, 0, 0, 1080, 1920);
+            SolitaireGameController c = Add<SolitaireGameController>(name, canvas, 0, 0, 1080, 1920);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = Timer<GameTimerView>(canvas, 0, 880);
@@ -51,7 +70,6 @@ namespace Scenes
             c.drawStackCostLabel = TmpLabel("DrawCostLabel", canvas, "", -460, 530);
             Btn("Draw", canvas, () => c.requestDrawCards(0), -300, -880);
             c.undoBtn = Btn("Undo", canvas, c.undoLastAction, 0, -880);
-            Btn("EndGame", canvas, c.requestEndGame, 300, -880);
 
             AlertDialog end = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame); // 2: given up
             c.endGameDialog = end.gameObject.AddComponent<SolitairePauseView>();
@@ -59,10 +77,26 @@ namespace Scenes
             c.endGameDialog.panelMain = end.dialogTransform.gameObject;
             c.endGameDialog.panelSettings = Obj("EndGameSettings", end.transform);
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
-            c.helpView = Help(canvas, () => c.viewHelp(), new[] {
-                "Build the columns down in alternating colours; only a King goes to an empty column.",
-                "Build each foundation up by suit from the Ace. Tap the stock to draw three; tap a card to send it home.",
-            }, -450, -880);
+            return c;
+        }
+
+        /// <summary>Makes the Button invoke the named signal through the GlobalContext.</summary>
+        public static Button WithSignal(Button b, string signal)
+        {
+            b.gameObject.AddComponent<SignalButton>().InvokeOnClick = signal;
+            return b;
+        }
+
+        /// <summary>The pause dialog, shown on PauseGameSignal, with the Button Continue (ResumeGameSignal).</summary>
+        public static CommonPauseGameDialog PauseDialog(Transform parent)
+        {
+            GameObject go = Obj("PauseDialog", parent, 0, 0, 1080, 1920);
+            CommonPauseGameDialog d = go.AddComponent<CommonPauseGameDialog>();
+            d.CanvasGroup = go.AddComponent<CanvasGroup>();
+            d.DialogTransform = Img("PauseWindow", go.transform, 0, 0, 800, 600).transform;
+            Label("PauseTitle", d.DialogTransform, "Paused", 0, 150);
+            WithSignal(Btn("Continue", d.DialogTransform, null, 0, -150), "ResumeGameSignal");
+            return d;
         }
     }
 }
