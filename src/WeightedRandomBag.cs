@@ -21,8 +21,8 @@ class WeightedRandomBag<T>
 
     /// <summary>
     /// r is uniform in [0, total). Weights are subtracted in insertion order until r reaches 0 or
-    /// less. For example, with weights 3 and 1 and r = 3.2, the second item is picked. An empty bag
-    /// returns default(T).
+    /// less. For example, with weights 3 and 1 and r = 3.2, the second item is picked. Zero-weight
+    /// entries are never picked: a bag with no weight left returns default(T).
     /// </summary>
     public T GetRandom(bool removeFromBag = false)
     {
@@ -31,7 +31,7 @@ class WeightedRandomBag<T>
         foreach (Entry entry in entries)
         {
             r -= entry.weight;
-            if (r <= 0)
+            if (r <= 0 && entry.weight > 0)
             {
                 if (removeFromBag == true)
                 {

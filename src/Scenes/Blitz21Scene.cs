@@ -55,6 +55,10 @@ namespace Scenes
             c.tipView = TipView(canvas);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
             c.scoreSummaryView = SummaryView(canvas);
+            c.helpView = Help(canvas, () => c.viewHelp(), new[] {
+                "Play the waste card onto a stack; a stack clears at exactly 21, with five cards, or with a black jack.",
+                "A card that takes a stack over 21 is refused. Draw to discard the waste card.",
+            }, -450, -780);
         }
 
         /// <summary>The timer in a top bar, with its streak prefab and sprites, the wild sign and 3 strike markers.</summary>

@@ -1,10 +1,11 @@
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Scenes.SceneKit;
 
 namespace Scenes
 {
-    /// <summary>The home screen: the active variant's panels, the Play buttons, the audio panel.</summary>
+    /// <summary>The home screen: the active variant's panels, the Play buttons, the audio panel, the promos.</summary>
     public static class HomeScene
     {
         public static void Build()
@@ -54,6 +55,51 @@ namespace Scenes
             home.overlayBG = Img("OverlayBGImage", home.overlayBGParent.transform, 0, 0, 1080, 1920);
             home.overlayFGParent = Obj("OverlayFG", home.overlayBGParent.transform, 0, 0, 1080, 1920);
             home.overlayFG = new[] { Img("OverlayLogo", home.overlayFGParent.transform, 0, 0, 400, 400) };
+            Promos(canvas);
+        }
+
+        /// <summary>
+        /// The other titles: slots filled from the promo bundle, scene-placed units shown by a MoreGames button,
+        /// and the full-page panel with the newsletter sign-up.
+        /// </summary>
+        static void Promos(Transform canvas)
+        {
+            PromoLoader loader = Add<PromoLoader>("Promos", canvas, 0, -600, 1000, 200);
+            loader.gameObject.AddComponent<GridLayoutGroup>().cellSize = new Vector2(200, 200);
+            loader.moreGamesText = TmpLabel("MoreGamesText", canvas, "", 0, -450).gameObject;
+            GameObject unit = Template("PromoUnit", 200, 200);
+            PromoUnitView view = unit.AddComponent<PromoUnitView>();
+            view.image = Img("PromoImage", unit.transform, 0, 20, 160, 160).gameObject;
+            view.mask = Img("PromoMask", unit.transform, 0, 20, 160, 160).gameObject;
+            view.text = TmpLabel("PromoTitle", unit.transform, "", 0, -80).gameObject;
+            Button tap = unit.AddComponent<Button>();
+            tap.targetGraphic = unit.AddComponent<Image>();
+            tap.onClick.AddListener(view.loadApp);
+            loader.promoUnitPrefab = unit;
+
+            PromoSelector selector = Add<PromoSelector>("MoreGamesUnits", canvas, 0, -800, 1000, 200);
+            string[] titles = { "Klondike", "Spider", "Freecell", "Pyramid", "GolfSolitaire" };
+            for (int i = 0; i < titles.Length; i++) {
+                Button b = Btn("Promo" + titles[i], selector.transform, null, -400 + 200 * i, 0);
+                PromoUnit u = b.gameObject.AddComponent<PromoUnit>();
+                u.appTitle = titles[i];
+                u.deactivateOnCurrent = true;
+                b.onClick.AddListener(u.loadApp);
+            }
+            selector.itemsToPin = new[] { selector.transform.GetChild(1).gameObject };
+            Btn("MoreGames", canvas, () => selector.gameObject.SetActive(true), 0, -700);
+
+            PromoFullPagePanel page = Add<PromoFullPagePanel>("PromoFullPage", canvas, 0, 0, 1080, 1920);
+            page.background = Img("PromoBackground", page.transform, 0, 0, 1080, 1920).gameObject;
+            page.mainPanel = (RectTransform)Obj("PromoMainPanel", page.background.transform, 1080, 0, 1000, 1600).transform;
+            page.newsletter = Obj("Newsletter", page.mainPanel, 0, -400, 900, 400);
+            page.newsletter.AddComponent<Animator>();
+            page.emailInputField = Add<TMP_InputField>("Email", page.newsletter.transform, 0, 100, 700, 80);
+            page.emailResponseLabel = TmpLabel("EmailResponse", page.newsletter.transform, "", 0, -100);
+            page.emailColorGood = Color.green;
+            page.emailColorError = Color.red;
+            Btn("Send", page.newsletter.transform, page.signupForNewsletter, 0, 0);
+            page.showBtnTransform = (RectTransform)Btn("PromoPanel", canvas, page.togglePanel, -450, 850).transform;
         }
     }
 }
