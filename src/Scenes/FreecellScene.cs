@@ -49,8 +49,8 @@ namespace Scenes
             c.inPlayPanel = Obj("InPlay", canvas, 0, 0, 1080, 1920);
 
             c.undoBtn = Btn("Undo", canvas, c.undoLastAction, 0, -880);
-            SignalBtn("EndGame", canvas, "RequestEndGameSignal", 300, -880);
-            SignalBtn("Settings", canvas, "RequestSettingsSignal", -450, 880);
+            WithSignal(Btn("EndGame", canvas, null, 300, -880), "RequestEndGameSignal");
+            WithSignal(Btn("Settings", canvas, null, -450, 880), "RequestSettingsSignal");
 
             GameObject end = Obj("EndGameDialog", canvas, 0, 0, 1080, 1920);
             c.endGameDialog = end.AddComponent<CommonEndGameDialog>();
@@ -58,29 +58,21 @@ namespace Scenes
             c.endGameDialog.DialogTransform = Img("EndGameWindow", end.transform, 0, 0, 800, 600).transform;
             Label("EndGameTitle", c.endGameDialog.DialogTransform, "End this game?", 0, 150);
             c.endGameDialog.ScoreValueLabel = TmpLabel("EndGameScore", c.endGameDialog.DialogTransform, "", 0, 50);
-            SignalBtn("GiveUp", c.endGameDialog.DialogTransform, "EndGameSignal", -200, -150);
-            SignalBtn("Resume", c.endGameDialog.DialogTransform, "ResumeGameSignal", 200, -150);
+            WithSignal(Btn("GiveUp", c.endGameDialog.DialogTransform, null, -200, -150), "EndGameSignal");
+            WithSignal(Btn("Resume", c.endGameDialog.DialogTransform, null, 200, -150), "ResumeGameSignal");
 
             GameObject settings = Obj("SettingsDialog", canvas, 0, 0, 1080, 1920);
             c.settingsDialog = settings.AddComponent<CommonSettingsDialog>();
             c.settingsDialog.CanvasGroup = settings.AddComponent<CanvasGroup>();
             c.settingsDialog.DialogTransform = Img("SettingsWindow", settings.transform, 0, 0, 800, 600).transform;
             Label("SettingsTitle", c.settingsDialog.DialogTransform, "Paused", 0, 150);
-            SignalBtn("CloseSettings", c.settingsDialog.DialogTransform, "ResumeGameSignal", 0, -150);
+            WithSignal(Btn("CloseSettings", c.settingsDialog.DialogTransform, null, 0, -150), "ResumeGameSignal");
 
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Build the columns down in alternating colours; any card goes to an empty column. Each free cell holds one card.",
                 "Build each foundation up by suit from the Ace; tap a card to send it home. A run moves only as far as free cells and empty columns allow.",
             }, -450, -880);
-        }
-
-        /// <summary>A Button whose click invokes the named signal through the GlobalContext.</summary>
-        static Button SignalBtn(string name, Transform parent, string signal, float x, float y)
-        {
-            Button b = Btn(name, parent, null, x, y);
-            b.gameObject.AddComponent<SignalButton>().InvokeOnClick = signal;
-            return b;
         }
     }
 }

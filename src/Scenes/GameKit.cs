@@ -175,6 +175,13 @@ namespace Scenes
             return v;
         }
 
+        /// <summary>Makes the Button invoke the named signal through the GlobalContext.</summary>
+        public static Button WithSignal(Button b, string signal)
+        {
+            b.gameObject.AddComponent<SignalButton>().InvokeOnClick = signal;
+            return b;
+        }
+
         /// <summary>An audio model with an AudioSource for each of its sound slots (one in each array slot).</summary>
         public static T Sounds<T>(string name, Transform parent) where T : AudioModel
         {

@@ -80,13 +80,6 @@ namespace Scenes
             return c;
         }
 
-        /// <summary>Makes the Button invoke the named signal through the GlobalContext.</summary>
-        public static Button WithSignal(Button b, string signal)
-        {
-            b.gameObject.AddComponent<SignalButton>().InvokeOnClick = signal;
-            return b;
-        }
-
         /// <summary>The pause dialog, shown on PauseGameSignal, with the Button Continue (ResumeGameSignal).</summary>
         public static CommonPauseGameDialog PauseDialog(Transform parent)
         {
