@@ -169,6 +169,7 @@ public static class Host
     {
         float a = 1f;
         for (Transform t = g.transform; t != null; t = t.parent) {
+            if (t.localScale.x == 0) return 0;
             CanvasGroup cg = t.GetComponent<CanvasGroup>();
             if (cg != null) a *= cg.alpha;
         }

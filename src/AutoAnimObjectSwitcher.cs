@@ -57,9 +57,9 @@ public class AutoAnimObjectSwitcher : MonoBehaviour
                 // applied later in getOffsetTime by modulo.
                 if (animReflected)
                 {
-                    // Gives a negative value on overshoot, e.g. period 1 and time 1.02 yields
-                    // -0.02; getOffsetTime reads that as a small reverse time.
-                    localTime = animPeriod - localTime;
+                    // Folds the overshoot back, e.g. period 1 and time 1.02 gives 0.98, and the
+                    // clock counts down from there.
+                    localTime = animPeriod - (localTime - animPeriod);
                     animReverse = true;
                 }
             }

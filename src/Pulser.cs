@@ -7,9 +7,8 @@ public class Pulser : MonoBehaviour {
 
     private void Update()
     {
-        // The sine runs from -1 to 1, so with LerpUnclamped the scale swings past scaleMin by the
-        // same amount it reaches scaleMax.
-        float s = Mathf.Sin(Time.timeSinceLevelLoad * speed);
+        // The sine is mapped from -1..1 to 0..1, so the scale swings between scaleMin and scaleMax.
+        float s = (Mathf.Sin(Time.timeSinceLevelLoad * speed) + 1f) * 0.5f;
         transform.localScale = Vector3.LerpUnclamped(scaleMin, scaleMax, s);
     }
 }

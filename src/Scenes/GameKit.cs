@@ -124,6 +124,7 @@ namespace Scenes
             v.submitBtn = Btn("Submit", t, v.saveGame, 0, -450);
             v.restartBtn = Btn("NewGame", t, v.newGame, -200, -450);
             v.quitBtn = Btn("Exit", t, v.exitGame, 200, -450);
+            Celebration(t);
             return v;
         }
 
@@ -173,6 +174,20 @@ namespace Scenes
             }
             Btn("Help", parent, onHelp, x, y);
             return v;
+        }
+
+        /// <summary>
+        /// A game's win celebration: suit sparks thrown without end from the middle of the parent,
+        /// starting when the parent is first shown (a summary or effect that starts hidden).
+        /// </summary>
+        public static SparkThrower Celebration(Transform parent)
+        {
+            SparkThrower s = Add<SparkThrower>("Celebration", parent, 0, 0, 1080, 1920);
+            s.SparkPrefab = Template("Spark", 64, 64);
+            s.SparkPrefab.AddComponent<Image>();
+            s.SparkPrefab.AddComponent<Spark>();
+            s.SparkSprites = new Sprite[5];
+            return s;
         }
 
         /// <summary>Makes the Button invoke the named signal through the GlobalContext.</summary>
