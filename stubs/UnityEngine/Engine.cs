@@ -33,7 +33,7 @@ namespace UnityEngine
             delta = FrameStep;
             time += FrameStep;
             foreach (Component c in components.ToArray())
-                if (!c.started && c.awoken && Live(c))
+                if (!c.started && c.awoken && Live(c) && !Doomed(c))
                 {
                     c.started = true;
                     if (Send(c, "Start") is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
@@ -76,6 +76,16 @@ namespace UnityEngine
             inFrame = BuildingScene = Quit = false;
             pendingScene = null;
             PlayerPrefs.Forget();
+        }
+
+        // Destroyed this frame (e.g. a duplicate singleton in its Awake): it gets no Start, as in Unity.
+        static bool Doomed(Component c)
+        {
+            foreach (var d in destroyQueue)
+                if (d.at <= time + 1e-6)
+                    for (Transform t = c.transform; t != null; t = t._parent)
+                        if (ReferenceEquals(d.obj, c) || ReferenceEquals(d.obj, t.go)) return true;
+            return false;
         }
 
         static bool Live(Component c) => !c.destroyed && (!(c is Behaviour b) || b.enabled) && c.go.activeInHierarchy;
