@@ -26,7 +26,6 @@ namespace Scenes
             CribbageGameController c = Add<CribbageGameController>("Cribbage", canvas, 0, 0, 1080, 1920);
             c.cardFillSpace = (RectTransform)c.transform;
             c.audioModel = Sounds<CribbageAudioModel>("CribbageAudio", canvas);
-            c.audioModel.music.loop = true;
             c.audioPanel = Audio(canvas, c.audioModel);
             CribbageTimerView t = Timer<CribbageTimerView>(canvas, 0, 880);
             c.timerView = c.cribbageTimerView = t;
