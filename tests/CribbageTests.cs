@@ -1,13 +1,11 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Play;
 
 public class CribbageTests
 {
     static CribbageGameSession Game => CribbageGameSession.ActiveGame;
-
-    static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     /// <summary>Seed 11: puts KS and 7D in the crib and pegs 2C, 9H, AC, 7H against the CPU's 8D, 7C, 7D, KS.</summary>
     static void DiscardAndPeg()

@@ -5,11 +5,10 @@ using UnityEngine.UI;
 using Xunit;
 using V = Card.Value;
 using S = Card.Suit;
+using static Play;
 
 public class FreecellTests
 {
-    static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     [Fact]
     public void ASeededDealPlaysThroughTheHost()

@@ -3,11 +3,10 @@ using UnityEngine.UI;
 using Xunit;
 using V = Card.Value;
 using S = Card.Suit;
+using static Play;
 
 public class GolfSolitaireTests
 {
-    internal static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     static GolfSolitaireGameController Start()
     {

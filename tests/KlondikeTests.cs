@@ -4,11 +4,10 @@ using Xunit;
 using V = Card.Value;
 using S = Card.Suit;
 using Rule = CardStack.Rule;
+using static Play;
 
 public class KlondikeTests
 {
-    static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     [Fact]
     public void ASeededDealPlaysThroughTheHost()

@@ -5,11 +5,10 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static Play;
 
 public class OneSolitaireTests
 {
-    static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     static float Alpha(string dialog) => Play.Find<CanvasGroup>(dialog).alpha;
 

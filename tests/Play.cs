@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -20,6 +21,10 @@ public static class Play
     }
 
     public static string Do(string command) => Host.Command(command);
+
+    /// <summary>A stack's cards as the host's `show` prints them (## face down).</summary>
+    public static string Cards(string stack) =>
+        string.Join(" ", Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     public static T Find<T>(string name) where T : Component
     {

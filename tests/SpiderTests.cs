@@ -5,11 +5,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using V = Card.Value;
+using static Play;
 
 public class SpiderTests
 {
-    static string Cards(string stack) =>
-        string.Join(" ", Play.Find<CardStack>(stack).cards.Select(c => c.faceUp ? c.model.ToString() + c.model.SuitString() : "##"));
 
     static string Names(IEnumerable<Card> cards) => string.Join(" ", cards.Select(c => c.ToString() + c.SuitString()));
 

@@ -4,6 +4,7 @@ using Xunit;
 using V = Card.Value;
 using S = Card.Suit;
 using static GolfSolitaireTests;
+using static Play;
 
 public class TriPeaksTests
 {
