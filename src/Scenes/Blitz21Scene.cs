@@ -21,9 +21,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            Blitz21GameController c = Add<Blitz21GameController>("Blitz21", canvas, 0, 0, 1080, 1920);
+            Blitz21GameController c = Game<Blitz21GameController>("Blitz21", out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = c.blitzTimerView = TimerView(canvas);

@@ -21,9 +21,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            CribbageGameController c = Add<CribbageGameController>("Cribbage", canvas, 0, 0, 1080, 1920);
+            CribbageGameController c = Game<CribbageGameController>("Cribbage", out Transform canvas);
             c.cardFillSpace = (RectTransform)c.transform;
             c.audioModel = Sounds<CribbageAudioModel>("CribbageAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);

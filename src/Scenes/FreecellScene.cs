@@ -21,9 +21,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            FreecellSolitaireGameController c = Add<FreecellSolitaireGameController>("Freecell", canvas, 0, 0, 1080, 1920);
+            FreecellSolitaireGameController c = Game<FreecellSolitaireGameController>("Freecell", out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = Timer<GameTimerView>(canvas, 0, 880);

@@ -190,6 +190,14 @@ namespace Scenes
             return s;
         }
 
+        /// <summary>The start of a game scene: the persistent objects, the canvas and the game's controller.</summary>
+        public static T Game<T>(string name, out Transform canvas) where T : Component
+        {
+            Persistent();
+            canvas = Canvas();
+            return Add<T>(name, canvas, 0, 0, 1080, 1920);
+        }
+
         /// <summary>Makes the Button invoke the named signal through the GlobalContext.</summary>
         public static Button WithSignal(Button b, string signal)
         {

@@ -21,9 +21,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            GolfSolitaireGameController c = Add<GolfSolitaireGameController>("GolfSolitaire", canvas, 0, 0, 1080, 1920);
+            GolfSolitaireGameController c = Game<GolfSolitaireGameController>("GolfSolitaire", out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = c.golfTimerView = GolfViews(canvas, out c.streakView);

@@ -40,9 +40,7 @@ namespace Scenes
         /// </summary>
         public static SolitaireGameController Board(string name)
         {
-            Persistent();
-            Transform canvas = Canvas();
-            SolitaireGameController c = Add<SolitaireGameController>(name, canvas, 0, 0, 1080, 1920);
+            SolitaireGameController c = Game<SolitaireGameController>(name, out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = Timer<GameTimerView>(canvas, 0, 880);

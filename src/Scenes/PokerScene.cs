@@ -22,9 +22,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            PokerGameController c = Add<PokerGameController>("Poker", canvas, 0, 0, 1080, 1920);
+            PokerGameController c = Game<PokerGameController>("Poker", out Transform canvas);
             c.cardFillSpace = (RectTransform)c.transform;
             c.audioModel = Sounds<PokerAudioModel>("PokerAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);

@@ -20,9 +20,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            PyramidGameController c = Add<PyramidGameController>("Pyramid", canvas, 0, 0, 1080, 1920);
+            PyramidGameController c = Game<PyramidGameController>("Pyramid", out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             c.timerView = Timer<GameTimerView>(canvas, 0, 880);

@@ -20,9 +20,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            SpiderSolitaireGameController c = Add<SpiderSolitaireGameController>("Spider", canvas, 0, 0, 1080, 1920);
+            SpiderSolitaireGameController c = Game<SpiderSolitaireGameController>("Spider", out Transform canvas);
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
             SpiderGameTimerView t = Timer<SpiderGameTimerView>(canvas, 0, 880);

@@ -19,9 +19,7 @@ namespace Scenes
 
         public static void Build()
         {
-            Persistent();
-            Transform canvas = Canvas();
-            TriPeaksSolitaireGameController c = Add<TriPeaksSolitaireGameController>("TriPeaks", canvas, 0, 0, 1080, 1920);
+            TriPeaksSolitaireGameController c = Game<TriPeaksSolitaireGameController>("TriPeaks", out Transform canvas);
             c.fitCardStackCount = 10f;
             c.audioModel = Sounds<SolitaireAudioModel>("SolitaireAudio", canvas);
             c.audioPanel = Audio(canvas, c.audioModel);
