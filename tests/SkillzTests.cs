@@ -24,14 +24,15 @@ public class SkillzTests
     }
 
     [Fact]
-    public void AMatchReportsTheGamesScore()
+    public void AMatchSummarySubmitsTheScoreByItselfAndReturnsHome()
     {
-        string log = Match(null, "click PlayMultiplayer", "wait 2", "drag table2 table0", "click EndGame", "click GiveUp", "wait 6", "click Submit");
+        string log = Match(null, "click PlayMultiplayer", "wait 2", "drag table2 table0", "click EndGame", "click GiveUp", "wait 12");
         int score = Mathf.RoundToInt(SolitaireGameSession.ActiveGame.score);
         Assert.True(score > 0);
         Assert.Contains("[Skillz] match started (practice)", log);
-        Assert.Contains("[Skillz] final score " + score + Environment.NewLine, log);
+        Assert.Contains("[Skillz] final score " + score + Environment.NewLine + "[Amplitude] view Home", log);
         Assert.False(SkillzCrossPlatform.IsMatchInProgress());
+        Assert.Null(TetherSkillzDelegateCommon.lastMatchInfo);
     }
 
     [Fact]

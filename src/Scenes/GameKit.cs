@@ -91,7 +91,8 @@ namespace Scenes
 
         /// <summary>
         /// The end-of-game summary, hidden until the game ends: its rows (the cards row too, as hideRows
-        /// hides it unguarded), its audio, and the Buttons Submit, NewGame and Exit bound to saveGame, newGame and exitGame.
+        /// hides it unguarded), its audio, and the Buttons Submit (with the fuse that submits a match's score by itself), NewGame and Exit bound to
+        /// saveGame, newGame and exitGame.
         /// The rows are siblings of the window, so that the window's fade leaves their reveal alone.
         /// </summary>
         public static T Summary<T>(Transform parent) where T : ScoreSummaryView
@@ -122,6 +123,9 @@ namespace Scenes
             v.highScoreValue = TmpLabel("HighScoreValue", t, "", 200, -250);
             v.highScoreNew = TmpLabel("HighScoreNew", t, "New!", 380, -250);
             v.submitBtn = Btn("Submit", t, v.saveGame, 0, -450);
+            ButtonFuse fuse = v.submitBtn.gameObject.AddComponent<ButtonFuse>();
+            fuse.fuseBG = Img("SubmitFuseBG", v.submitBtn.transform, 0, -60, 300, 10);
+            fuse.fuseFG = Img("SubmitFuseFG", v.submitBtn.transform, 0, -60, 300, 10);
             v.restartBtn = Btn("NewGame", t, v.newGame, -200, -450);
             v.quitBtn = Btn("Exit", t, v.exitGame, 200, -450);
             Celebration(t);

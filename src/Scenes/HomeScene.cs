@@ -11,7 +11,6 @@ namespace Scenes
         public static void Build()
         {
             Persistent();
-            new GameObject("Firebase").AddComponent<FirebaseInit>();
             Transform canvas = Canvas();
             HomeScreenController home = new GameObject("HomeScreenController").AddComponent<HomeScreenController>();
 

@@ -101,12 +101,13 @@ namespace Scenes
 
         /// <summary>
         /// The objects that start the app and persist across scenes (each keeps the first copy):
-        /// the singleton manager with its popup canvas and transition view, the signal context and
+        /// the singleton manager with Firebase's start, its popup canvas and transition view, the signal context and
         /// the tournament delegate.
         /// </summary>
         public static void Persistent()
         {
             SingletonManager sm = new GameObject("SingletonManager").AddComponent<SingletonManager>();
+            sm.gameObject.AddComponent<FirebaseInit>();
             Transform popups = Canvas("PopupCanvas");
             sm.popupCanvas = popups.GetComponent<Canvas>();
             GameObject tv = Template("TransitionView", Screen.width, Screen.height);

@@ -1,4 +1,5 @@
-// Stand-in for the Skillz SDK for Unity (not available here): LaunchSkillz plays a practice match at once.
+// Stand-in for the Skillz SDK for Unity (not available here): LaunchSkillz plays a practice match at once,
+// and after the final score the player leaves Skillz at once (there is no lobby), which reaches skillzWillExit.
 using System.Collections;
 using System.Globalization;
 using UnityEngine;
@@ -27,7 +28,7 @@ public static class SkillzDelegate
 
 public static class SkillzCrossPlatform
 {
-    // Setting: the rules of the next match, e.g. "RoundTime=120;DrawCount=1" (none when unset).
+    // Setting: the rules of the next match, e.g. "RoundTime=120;DrawCards=1" (none when unset).
     const string MatchRulesVariable = "SKILLZ_MATCH_RULES";
 
     static int matchCount;
@@ -83,12 +84,14 @@ public static class SkillzCrossPlatform
     {
         matchInProgress = false;
         Debug.Log("[Skillz] final score " + score);
+        SkillzDelegate.assigned.skillzWillExit();
     }
 
     public static void ReportFinalScore(float score)
     {
         matchInProgress = false;
         Debug.Log("[Skillz] final score " + score.ToString(CultureInfo.InvariantCulture));
+        SkillzDelegate.assigned.skillzWillExit();
     }
 
     public static SkillzSDK.Player GetPlayer()
