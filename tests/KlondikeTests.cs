@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using V = Card.Value;
 using S = Card.Suit;
@@ -27,6 +28,34 @@ public class KlondikeTests
         Assert.Equal("3D 2C", Cards("table0"));
         Assert.Equal("## 4S", Cards("table1"));
         Assert.Equal("20", Play.Find<UnityEngine.UI.Text>("Score").text);
+    }
+
+    [Fact]
+    public void PauseHoldsTheClockAndMovesContinueReleasesThemHomeLeaves()
+    {
+        Play.Start("Klondike", 3, "FTUE_seen");
+        Play.Do("wait 2");
+        Play.Do("drag table2 table0");
+        Play.Do("click Pause");
+        string time = Play.Find<Text>("Time").text;
+        Assert.Contains("PauseGameTitle: Paused", Play.Do("show"));
+        Assert.False(Play.Find<AudioSource>("music").isPlaying);
+        Play.Do("wait 5");
+        Play.Do("drag table0:0 table1");
+        Assert.Equal(time, Play.Find<Text>("Time").text);
+        Assert.Equal("3D 2C", Cards("table0"));
+
+        Play.Do("click Continue");
+        Assert.DoesNotContain("PauseGameTitle", Play.Do("show"));
+        Play.Do("drag table0:0 table1");
+        Assert.Equal("## 4S 3D 2C", Cards("table1"));
+        Assert.NotEqual(time, Play.Find<Text>("Time").text);
+
+        Play.Do("click Pause");
+        Play.Do("click Home");
+        Play.Do("wait 2");
+        Assert.Null(Play.Find<SolitaireGameController>("Klondike"));
+        Assert.NotNull(Play.Find<HomeScreenController>("HomeScreenController"));
     }
 
     static PlayingCard Pc(V v, S s, bool up = true)

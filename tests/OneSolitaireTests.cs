@@ -85,17 +85,4 @@ public class OneSolitaireTests
         Play.Do("wait 2");
         Assert.Equal("Time's Up", Play.Find<TMP_Text>("SummaryTitle").text);
     }
-
-    [Fact]
-    public void KlondikesPauseSignalButtonReachesItsDialog()
-    {
-        Play.Start("Klondike", 3, "FTUE_seen");
-        Play.Do("wait 2");
-        Play.Do("click Pause");
-        Assert.Equal(1f, Alpha("PauseDialog"));
-        Assert.False(Play.Find<SolitaireGameController>("Klondike").isInputActive());
-        Play.Do("click Continue");
-        Assert.Equal(0f, Alpha("PauseDialog"));
-        Assert.True(Play.Find<SolitaireGameController>("Klondike").isInputActive());
-    }
 }

@@ -11,8 +11,8 @@ namespace Scenes
     /// <summary>
     /// Blitz 21: 4 blackjack stacks (each a Button that plays the waste card onto it, with its sum
     /// and hint), the draw pile and the waste below, the timer with its strikes, wild sign and bonus
-    /// prefabs, the pregame tip, the end dialog, the Blitz21 summary, and the Buttons Draw, Undo
-    /// and EndGame.
+    /// prefabs, the pregame tip, the end and pause dialogs, the Blitz21 summary, and the Buttons
+    /// Draw, Undo, EndGame and Pause.
     /// </summary>
     public static class Blitz21Scene
     {
@@ -52,6 +52,7 @@ namespace Scenes
             Btn("EndGame", canvas, c.requestEndGame, 300, -880);
             c.tipView = TipView(canvas);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = SummaryView(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Play the waste card onto a stack; a stack clears at exactly 21, with five cards, or with a black jack.",

@@ -10,9 +10,9 @@ namespace Scenes
 {
     /// <summary>
     /// Cribbage (solo): the peg board with its strikes and the phase tracker on top; the stock, the
-    /// starter (flop), the crib ("cpu") and the done pile; the CPU and player play rows; the hand below
-    /// the play area; the round markers, the hand summary, the stage tips, the end dialog, the summary,
-    /// the help and the Buttons Help, Undo, Next and EndGame.
+    /// starter (flop), the crib ("cpu") and the done pile; the CPU and player play rows; the hand
+    /// below the play area; the round markers, the hand summary, the stage tips, the end and pause
+    /// dialogs, the summary, the help and the Buttons Help, Undo, Next, EndGame and Pause.
     /// </summary>
     public static class CribbageScene
     {
@@ -67,6 +67,7 @@ namespace Scenes
             Btn("EndGame", canvas, c.requestEndGame, 450, -880);
 
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = CribSummary(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Tap two cards for your crib, then Next. Play cards in turn with the CPU, keeping the count at 31 or less: 15s, 31s, pairs, runs and the last card score.",

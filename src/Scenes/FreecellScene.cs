@@ -11,8 +11,8 @@ namespace Scenes
 {
     /// <summary>
     /// Freecell: 4 free cells and 4 foundations on top, 8 table columns below (the grids place
-    /// them), the timer, the common end and settings dialogs driven by signals, the score summary,
-    /// the help, and the Buttons Undo, EndGame and Settings.
+    /// them), the timer, the common end and settings dialogs driven by signals, the pause dialog,
+    /// the score summary, the help, and the Buttons Undo, EndGame, Settings and Pause.
     /// </summary>
     public static class FreecellScene
     {
@@ -49,6 +49,7 @@ namespace Scenes
             c.undoBtn = Btn("Undo", canvas, c.undoLastAction, 0, -880);
             WithSignal(Btn("EndGame", canvas, null, 300, -880), "RequestEndGameSignal");
             WithSignal(Btn("Settings", canvas, null, -450, 880), "RequestSettingsSignal");
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 780);
 
             GameObject end = Obj("EndGameDialog", canvas, 0, 0, 1080, 1920);
             c.endGameDialog = end.AddComponent<CommonEndGameDialog>();

@@ -143,6 +143,24 @@ namespace Scenes
         }
 
         /// <summary>
+        /// The Button Pause (pause) on the parent at (x, y), and the pause dialog, hidden until shown:
+        /// a window with the Buttons Continue (resume) and Home (home).
+        /// </summary>
+        public static AlertDialog PauseMenu(Transform parent, UnityAction pause, UnityAction resume, UnityAction home, float x, float y)
+        {
+            Btn("Pause", parent, pause, x, y);
+            GameObject go = Obj("PauseGameDialog", parent, 0, 0, 1080, 1920);
+            go.SetActive(false);
+            go.AddComponent<CanvasGroup>();
+            AlertDialog d = go.AddComponent<AlertDialog>();
+            d.dialogTransform = Img("PauseGameWindow", go.transform, 0, 0, 800, 600).transform;
+            Label("PauseGameTitle", d.dialogTransform, "Paused", 0, 150);
+            Btn("Continue", d.dialogTransform, resume, -200, -150);
+            Btn("Home", d.dialogTransform, home, 200, -150);
+            return d;
+        }
+
+        /// <summary>
         /// The help view, hidden until shown: one page per text in a paged scroll view with its page
         /// dots; each page but the last has a Button NextPage, the last one CloseHelp (onClose, or
         /// the view's own hideInstructions, which tells its delegate). Also the Button Help (onHelp)

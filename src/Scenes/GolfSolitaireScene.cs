@@ -11,8 +11,8 @@ namespace Scenes
 {
     /// <summary>
     /// Golf: 8 columns of 5 face-up cards (the grid places them), the draw pile, the waste and the
-    /// free cell below, the timer and the streak, the end dialog, the score summary, the help, and
-    /// the Buttons Draw, ToggleFree, Undo and EndGame.
+    /// free cell below, the timer and the streak, the end and pause dialogs, the score summary, the
+    /// help, and the Buttons Draw, ToggleFree, Undo, EndGame and Pause.
     /// </summary>
     public static class GolfSolitaireScene
     {
@@ -45,6 +45,7 @@ namespace Scenes
 
             c.undoBtn = Buttons(canvas, c.requestDrawCardButton, c.requestToggleWasteFree, c.undoLastAction, c.requestEndGame);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Play the top card of a column onto the waste when it is one rank up or down (Ace and King wrap).",

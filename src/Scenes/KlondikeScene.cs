@@ -11,7 +11,7 @@ namespace Scenes
     /// <summary>
     /// Klondike: the stock, waste and 4 foundations on top, 7 table columns below (the grids place
     /// them a card apart), the timer, the pause/end view, the score summary, the help, and the
-    /// Buttons Draw, Undo, EndGame and Pause (a SignalButton, with its pause dialog).
+    /// Buttons Draw, Undo, EndGame and Pause (with its pause dialog).
     /// </summary>
     public static class KlondikeScene
     {
@@ -25,8 +25,7 @@ namespace Scenes
             Transform canvas = c.transform.parent;
             Btn("EndGame", canvas, c.requestEndGame, 300, -880);
             c.helpView = Help(canvas, () => c.viewHelp(), Rules, -450, -880);
-            WithSignal(Btn("Pause", canvas, null, -450, 880), "PauseGameSignal");
-            PauseDialog(canvas);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
         }
 
         public static readonly string[] Rules = {

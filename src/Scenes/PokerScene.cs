@@ -12,8 +12,8 @@ namespace Scenes
     /// Poker solitaire: the 5 shared cards on top, the 4 table stacks (each a Button that places the
     /// next play card on it), the 2 play cards, the draw and done piles below; the timer with its
     /// stage markers, stage banner and hand-bonus prefabs, the best possible hand of each stage, the
-    /// pregame tip, the end dialog, the Poker summary with its hand rows and best hands, the help and
-    /// the Buttons Undo and EndGame.
+    /// pregame tip, the end and pause dialogs, the Poker summary with its hand rows and best hands,
+    /// the help and the Buttons Undo, EndGame and Pause.
     /// </summary>
     public static class PokerScene
     {
@@ -62,6 +62,7 @@ namespace Scenes
             Btn("EndGame", canvas, c.requestEndGame, 130, -880);
             c.tipView = TipView(canvas);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = SummaryView(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Place each play card on one of the 4 stacks: tap the stack, or drag the card. A stack takes 2 cards.",

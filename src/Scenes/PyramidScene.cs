@@ -10,8 +10,9 @@ namespace Scenes
 {
     /// <summary>
     /// Pyramid: the 28 table stacks in rows of 1..7 (each row half a card below the last), the draw
-    /// pile, the waste and one holding cell below, the scoring key, the timer, the end dialog, the
-    /// score summary, the help, and the Buttons Draw (also recycles), Undo and EndGame.
+    /// pile, the waste and one holding cell below, the scoring key, the timer, the end and pause
+    /// dialogs, the score summary, the help, and the Buttons Draw (also recycles), Undo, EndGame
+    /// and Pause.
     /// </summary>
     public static class PyramidScene
     {
@@ -53,6 +54,7 @@ namespace Scenes
             c.undoBtn = Btn("Undo", canvas, c.undoLastAction, 0, -880);
             c.endBtn = Btn("EndGame", canvas, c.requestEndGame, 300, -880);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Remove pairs of open cards that add up to 13: Q+A, J+2, 10+3, 9+4, 8+5, 7+6. A King goes alone.",

@@ -10,8 +10,8 @@ namespace Scenes
 {
     /// <summary>
     /// Spider (one suit, 78 cards): the stock and the done pile on top, 8 table columns below (the
-    /// grid places them), the timer with the run count, the end dialog, the score summary, the help,
-    /// and the Buttons Draw, Undo and EndGame.
+    /// grid places them), the timer with the run count, the end and pause dialogs, the score
+    /// summary, the help, and the Buttons Draw, Undo, EndGame and Pause.
     /// </summary>
     public static class SpiderScene
     {
@@ -46,6 +46,7 @@ namespace Scenes
             c.undoBtn = Btn("Undo", canvas, c.undoLastAction, 0, -880);
             Btn("EndGame", canvas, c.requestEndGame, 300, -880);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Build down on any column one rank at a time; move a run of one suit as a unit. Any card goes to an empty column.",

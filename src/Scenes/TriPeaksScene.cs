@@ -10,7 +10,8 @@ namespace Scenes
     /// <summary>
     /// TriPeaks: three peaks of 28 one-card stacks in rows of 3, 6, 9 and 10, each card half over
     /// the two below it; the draw pile, the waste and the free cell below; the timer and the streak
-    /// (shared with Golf), the end dialog, the score summary, the help, and the Buttons of Golf.
+    /// (shared with Golf), the end and pause dialogs, the score summary, the help, and the Buttons
+    /// of Golf and Pause.
     /// </summary>
     public static class TriPeaksScene
     {
@@ -48,6 +49,7 @@ namespace Scenes
 
             c.undoBtn = GolfSolitaireScene.Buttons(canvas, c.requestDrawCardButton, c.requestToggleWasteFree, c.undoLastAction, c.requestEndGame);
             c.endGameDialog = EndDialog(canvas, () => c.confirmEndGame(2), c.cancelEndGame);
+            c.pauseGameDialog = PauseMenu(canvas, c.pauseGame, c.unpauseGame, c.goBack, -450, 880);
             c.scoreSummaryView = Summary<ScoreSummaryView>(canvas);
             c.helpView = Help(canvas, () => c.viewHelp(), new[] {
                 "Play an uncovered card onto the waste when it is one rank up or down (Ace and King wrap).",
