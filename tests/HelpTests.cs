@@ -8,7 +8,10 @@ public class HelpTests
     public void TheFirstRunHelpHoldsTheDealUntilItCloses()
     {
         Play.Start("Klondike", 3);
+        UnityEngine.UI.Text intro = Play.Find<UnityEngine.UI.Text>("HelpText0");
+        Assert.True(intro.color.a < 1f);
         Play.Do("wait 3");
+        Assert.Equal(1f, intro.color.a);
         Assert.True(GameObject.Find("HelpView") != null);
         Assert.All(Enumerable.Range(0, 7), i => Assert.Empty(Play.Find<CardStack>("table" + i).cards));
         Assert.Equal("ok", Play.Do("click NextPage"));

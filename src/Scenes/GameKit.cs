@@ -166,7 +166,7 @@ namespace Scenes
 
         /// <summary>
         /// The help view, hidden until shown: one page per text in a paged scroll view with its page
-        /// dots; each page but the last has a Button NextPage, the last one CloseHelp (onClose, or
+        /// dots, the first an intro page that reveals its icon and text; each page but the last has a Button NextPage, the last one CloseHelp (onClose, or
         /// the view's own hideInstructions, which tells its delegate). Also the Button Help (onHelp)
         /// on the parent at (x, y).
         /// </summary>
@@ -187,8 +187,15 @@ namespace Scenes
             s.pageControl.inactivePageColor = new Color(1, 1, 1, 0.4f);
             v.pages = new InstructionPage[texts.Length];
             for (int i = 0; i < texts.Length; i++) {
-                InstructionPage p = v.pages[i] = Add<InstructionPage>("HelpPage" + i, s.content, i * 1000, 0, 1000, 1600);
+                InstructionPage p = v.pages[i] = i == 0 ? Add<InstructionPageIntro>("HelpPage0", s.content, 0, 0, 1000, 1600)
+                    : Add<InstructionPage>("HelpPage" + i, s.content, i * 1000, 0, 1000, 1600);
                 p.body = Label("HelpText" + i, p.transform, texts[i], 0, 300);
+                if (p is InstructionPageIntro intro) {
+                    intro.cubeIcon = Img("HelpIcon", p.transform, 0, 600, 200, 200);
+                    intro.cubeIcon.gameObject.AddComponent<CanvasGroup>();
+                    intro.animateObjs = new Graphic[] { p.body };
+                    intro.audioModel = v.audioModel;
+                }
                 p.separator = Img("HelpSeparator", p.transform, 0, 0, 800, 4);
                 bool last = i == texts.Length - 1;
                 p.button = Btn(last ? "CloseHelp" : "NextPage", p.transform, last ? (onClose ?? v.hideInstructions) : () => s.nextPage(), 0, -600);
