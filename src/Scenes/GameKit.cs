@@ -135,15 +135,7 @@ namespace Scenes
         /// <summary>The end dialog, hidden until shown: a window with the Buttons GiveUp and Resume.</summary>
         public static AlertDialog EndDialog(Transform parent, UnityAction giveUp, UnityAction resume, string title = "End this game?")
         {
-            GameObject go = Obj("EndGameDialog", parent, 0, 0, 1080, 1920);
-            go.SetActive(false);
-            go.AddComponent<CanvasGroup>();
-            AlertDialog d = go.AddComponent<AlertDialog>();
-            d.dialogTransform = Img("EndGameWindow", go.transform, 0, 0, 800, 600).transform;
-            Label("EndGameTitle", d.dialogTransform, title, 0, 150);
-            Btn("GiveUp", d.dialogTransform, giveUp, -200, -150);
-            Btn("Resume", d.dialogTransform, resume, 200, -150);
-            return d;
+            return Dialog("EndGame", parent, title, "GiveUp", giveUp, "Resume", resume);
         }
 
         /// <summary>
@@ -153,22 +145,27 @@ namespace Scenes
         public static AlertDialog PauseMenu(Transform parent, UnityAction pause, UnityAction resume, UnityAction home, float x, float y)
         {
             Btn("Pause", parent, pause, x, y);
-            GameObject go = Obj("PauseGameDialog", parent, 0, 0, 1080, 1920);
+            return Dialog("PauseGame", parent, "Paused", "Continue", resume, "Home", home);
+        }
+
+        static AlertDialog Dialog(string name, Transform parent, string title, string left, UnityAction onLeft, string right, UnityAction onRight)
+        {
+            GameObject go = Obj(name + "Dialog", parent, 0, 0, 1080, 1920);
             go.SetActive(false);
             go.AddComponent<CanvasGroup>();
             AlertDialog d = go.AddComponent<AlertDialog>();
-            d.dialogTransform = Img("PauseGameWindow", go.transform, 0, 0, 800, 600).transform;
-            Label("PauseGameTitle", d.dialogTransform, "Paused", 0, 150);
-            Btn("Continue", d.dialogTransform, resume, -200, -150);
-            Btn("Home", d.dialogTransform, home, 200, -150);
+            d.dialogTransform = Img(name + "Window", go.transform, 0, 0, 800, 600).transform;
+            Label(name + "Title", d.dialogTransform, title, 0, 150);
+            Btn(left, d.dialogTransform, onLeft, -200, -150);
+            Btn(right, d.dialogTransform, onRight, 200, -150);
             return d;
         }
 
         /// <summary>
         /// The help view, hidden until shown: one page per text in a paged scroll view with its page
-        /// dots, the first an intro page that reveals its icon and text; each page but the last has a Button NextPage, the last one CloseHelp (onClose, or
-        /// the view's own hideInstructions, which tells its delegate). Also the Button Help (onHelp)
-        /// on the parent at (x, y).
+        /// dots, the first an intro page that reveals its icon and text; each page but the last has a
+        /// Button NextPage, the last one CloseHelp (onClose, or the view's own hideInstructions, which
+        /// tells its delegate). Also the Button Help (onHelp) on the parent at (x, y).
         /// </summary>
         public static InstructionsView Help(Transform parent, UnityAction onHelp, string[] texts, float x, float y, UnityAction onClose = null)
         {
