@@ -688,7 +688,7 @@ public class SpiderSolitaireGameController : TimedGameController, ICardGameDeleg
                 chCard.pickup(dragStack.mTransform);
             }
             dragStack.requestReorder();
-            dragStack.updateCards();
+            dragStack.updateCards(0, false);
 
         } else {
             card.childStack = null;

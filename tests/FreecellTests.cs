@@ -34,6 +34,18 @@ public class FreecellTests
         Assert.Equal("Can only move\n1 of 2 cards", Play.Find<Text>("Info(Clone)").text);
     }
 
+    [Fact]
+    public void HelpPagesAndClosesOnALaterStart()
+    {
+        Play.Start("Freecell", 3, "FTUE_seen");
+        Play.Do("wait 7");
+        Play.Do("click Help");
+        Play.Do("click NextPage");
+        Play.Do("click CloseHelp");
+        Play.Do("tap table3");
+        Assert.Equal("AC", Cards("foundation0"));
+    }
+
     static PlayingCard Pc(V v, S s)
     {
         PlayingCard c = VisibleCards.instance.getCard(null, new Card(v, s)).GetComponent<PlayingCard>();

@@ -78,6 +78,24 @@ public class SpiderTests
     }
 
     [Fact]
+    public void ARunDraggedFromACompressedColumnLandsWhereItIsDropped()
+    {
+        Play.Start("Spider", 3, "FTUE_seen_spider");
+        Play.Do("wait 6");
+        SpiderSolitaireGameController g = SpiderSolitaireGameController.instance;
+        PlayingCard[] all = g.tableStacks.Concat(g.drawStacks).SelectMany(s => s.cards).ToArray();
+        foreach (PlayingCard c in all) Put(c, g.doneStack, false);
+        foreach (PlayingCard c in all.Where(c => c.model.val >= V.Queen).Take(12)) Put(c, g.tableStacks[0], true);
+        for (V v = V.Ten; v >= V.Ace; v--) Put(all.First(c => c.model.val == v && c.parentStack == g.doneStack), g.tableStacks[0], true);
+        Put(all.First(c => c.model.val == V.Jack), g.tableStacks[5], true);
+        Play.Do("wait 2");
+
+        Play.Do("drag table0:12 table5");
+        Assert.Equal("JS 10S 9S 8S 7S 6S 5S 4S 3S 2S AS", Cards("table5"));
+        Assert.Equal(12, Count("table0"));
+    }
+
+    [Fact]
     public void ARunIsCompleteOnlyAsThirteenFaceUpCardsFromKingToAceOnTop()
     {
         Engine.Reset();

@@ -1299,10 +1299,7 @@ public class FreecellSolitaireGameController : TimedGameController, ICardGameDel
 		if (helpView == null) {
 			return;
 		}
-		CanvasGroup cGroup = helpView.GetComponent<CanvasGroup>();
-		cGroup.alpha = 0f;
-		cGroup.interactable = false;
-		cGroup.blocksRaycasts = false;
+		helpView.hideInstructions();
 	}
 
 	void toggleActiveCards(bool visible) {
