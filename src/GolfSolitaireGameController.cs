@@ -355,7 +355,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 	}
 
 	public void requestDrawCardButton() {
-		if(drawStack.numCards() > 0) {
+		if(isInputActive() && drawStack.numCards() > 0) {
 			undoTrackDraw(1);
 			drawCards(1);
 			updateCardsMoved();

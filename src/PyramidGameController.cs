@@ -507,6 +507,7 @@ public class PyramidGameController : TimedGameController, ICardGameDelegate, IIn
 	/* Deal new cards from the draw stack */
 	public void requestDrawCards(int num)
 	{
+		if (!isInputActive()) { return; }
 		// Zero or a negative count means the session's configured draw count is used.
 		if (num <= 0) { num = solGame.drawCards; }
 		// An empty draw stack turns the tap into recycling the waste pile. The score is changed

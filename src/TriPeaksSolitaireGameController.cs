@@ -363,7 +363,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
 
     public void requestDrawCardButton()
     {
-        if (drawStack.numCards() > 0)
+        if (isInputActive() && drawStack.numCards() > 0)
         {
             undoTrackDraw(1);
             drawCards(1);

@@ -78,7 +78,7 @@ public class TriPeaksSolitaireSolitaireSolver
             if (c.numCards() > 0)
             {
                 PlayingCard cardSur = c.topCard();
-                if (cardSur.faceUp)
+                if (cardSur.faceUp && cardSur.moveable)
                 {
                     // Either candidate may still be null here; canPairCards gets it as is.
                     if (TriPeaksSolitaireGameController.instance.canPairCards(drawTop, cardSur) ||

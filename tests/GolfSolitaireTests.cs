@@ -57,6 +57,17 @@ public class GolfSolitaireTests
     }
 
     [Fact]
+    public void DrawDoesNothingWhileTheCardsAreDealt()
+    {
+        Play.Start("GolfSolitaire", 3, "FTUE_seen_GolfSolitaire");
+        Play.Do("wait 3");
+        Play.Do("click Draw");
+        Play.Do("wait 1");
+        Assert.Equal(11, Play.Find<CardStack>("draw").numCards());
+        Assert.Equal("AC", Cards("waste"));
+    }
+
+    [Fact]
     public void StreaksAndClearedColumnsScoreBonuses()
     {
         GolfSolitaireGameSession g = new GolfSolitaireGameSession();

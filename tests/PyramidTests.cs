@@ -43,6 +43,17 @@ public class PyramidTests
     }
 
     [Fact]
+    public void DrawDoesNothingWhileTheCardsAreDealt()
+    {
+        Play.Start("Pyramid", 3, "FTUE_seen_pyramid");
+        Play.Do("click Draw");
+        Play.Do("wait 2");
+        Assert.Equal(24, Stack("draw").numCards());
+        Assert.Equal(0, Stack("waste").numCards());
+        for (int i = 0; i < 28; i++) Assert.Single(Stack("table" + i).cards);
+    }
+
+    [Fact]
     public void PairsScoreByWhereTheirCardsCameFrom()
     {
         PyramidGameController c = Start(3);

@@ -42,6 +42,32 @@ public class TriPeaksTests
     }
 
     [Fact]
+    public void DrawDoesNothingWhileTheCardsAreDealt()
+    {
+        Play.Start("TriPeaks", 3, "FTUE_seen_TriPeaksSolitaire");
+        Play.Do("wait 2");
+        Play.Do("click Draw");
+        Play.Do("wait 1");
+        Assert.Equal(23, Play.Find<CardStack>("draw").numCards());
+        Assert.Equal("AC", Cards("waste"));
+    }
+
+    [Fact]
+    public void ACardCoveredAgainByUndoIsNoMove()
+    {
+        TriPeaksSolitaireGameController c = Start();
+        foreach (string t in new[] { "table18", "table24", "table22", "table23" }) Play.Do("tap " + t);
+        Play.Do("click Undo");
+        Assert.Equal("2C", Cards("table13"));
+        c.drawStack.cards.Clear();
+        Put(c, c.wasteStack, new Card(V.Ten, S.Spades));
+        Put(c, c.freeStack, new Card(V.Three, S.Spades));
+        Play.Do("tap table27");
+        Play.Do("wait 3");
+        Assert.Equal("Out of Moves", Play.Find<TMPro.TMP_Text>("SummaryTitle").text);
+    }
+
+    [Fact]
     public void PeaksAndStreaksScoreBonuses()
     {
         TriPeaksSolitaireGameSession g = new TriPeaksSolitaireGameSession();
