@@ -57,14 +57,21 @@ public class SpiderTests
         if (up) c.showFace(false); else c.hideFace(false);
     }
 
-    [Fact]
-    public void ACompletedRunGoesToTheDonePileAndTheLastOneWinsTheGame()
+    /// <summary>Starts a game and moves every card face down to the done pile.</summary>
+    static PlayingCard[] Cleared(out SpiderSolitaireGameController g)
     {
         Play.Start("Spider", 3, "FTUE_seen_spider");
         Play.Do("wait 6");
-        SpiderSolitaireGameController g = SpiderSolitaireGameController.instance;
+        g = SpiderSolitaireGameController.instance;
         PlayingCard[] all = g.tableStacks.Concat(g.drawStacks).SelectMany(s => s.cards).ToArray();
         foreach (PlayingCard c in all) Put(c, g.doneStack, false);
+        return all;
+    }
+
+    [Fact]
+    public void ACompletedRunGoesToTheDonePileAndTheLastOneWinsTheGame()
+    {
+        PlayingCard[] all = Cleared(out SpiderSolitaireGameController g);
         for (V v = V.King; v >= V.Two; v--) Put(all.First(c => c.model.val == v && c.parentStack == g.doneStack), g.tableStacks[0], true);
         Put(all.First(c => c.model.val == V.Ace), g.tableStacks[1], true);
 
@@ -80,11 +87,7 @@ public class SpiderTests
     [Fact]
     public void ARunDraggedFromACompressedColumnLandsWhereItIsDropped()
     {
-        Play.Start("Spider", 3, "FTUE_seen_spider");
-        Play.Do("wait 6");
-        SpiderSolitaireGameController g = SpiderSolitaireGameController.instance;
-        PlayingCard[] all = g.tableStacks.Concat(g.drawStacks).SelectMany(s => s.cards).ToArray();
-        foreach (PlayingCard c in all) Put(c, g.doneStack, false);
+        PlayingCard[] all = Cleared(out SpiderSolitaireGameController g);
         foreach (PlayingCard c in all.Where(c => c.model.val >= V.Queen).Take(12)) Put(c, g.tableStacks[0], true);
         for (V v = V.Ten; v >= V.Ace; v--) Put(all.First(c => c.model.val == v && c.parentStack == g.doneStack), g.tableStacks[0], true);
         Put(all.First(c => c.model.val == V.Jack), g.tableStacks[5], true);
