@@ -101,8 +101,8 @@ namespace Scenes
 
         /// <summary>
         /// The objects that start the app and persist across scenes (each keeps the first copy):
-        /// the singleton manager with Firebase's start, its popup canvas and transition view, the signal context and
-        /// the tournament delegate.
+        /// the singleton manager with Firebase's start, its popup canvas and transition view, the
+        /// signal context and the tournament delegate.
         /// </summary>
         public static void Persistent()
         {
