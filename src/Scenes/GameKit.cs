@@ -91,8 +91,8 @@ namespace Scenes
 
         /// <summary>
         /// The end-of-game summary, hidden until the game ends: its rows (the cards row too, as hideRows
-        /// hides it unguarded), its audio, and the Buttons Submit (with the fuse that submits a match's score by itself), NewGame and Exit bound to
-        /// saveGame, newGame and exitGame.
+        /// hides it unguarded), its audio, and the Buttons Submit (with the fuse that submits a match's
+        /// score by itself), NewGame and Exit bound to saveGame, newGame and exitGame.
         /// The rows are siblings of the window, so that the window's fade leaves their reveal alone.
         /// </summary>
         public static T Summary<T>(Transform parent) where T : ScoreSummaryView
