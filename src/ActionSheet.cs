@@ -87,6 +87,10 @@ public class ActionSheet : MonoBehaviour
                                             dialogTransform.position = Vector3.Lerp(start, end, pct);
                                         }));
         }
+        else if (canvasGroup != null)
+        {
+            canvasGroup.alpha = 1f;
+        }
     }
 
     /// <summary>
