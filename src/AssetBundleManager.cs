@@ -212,7 +212,7 @@ public class AssetBundleManager : MonoBehaviour
 
 	public AssetBundleManifest GetManifest()
 	{
-		return AssetBundle.LoadFromFile (BundleUrlLocal (platform)).LoadAsset<AssetBundleManifest> ("AssetBundleManifest");
+		return GetBundleFromDisk (platform).LoadAsset<AssetBundleManifest> ("AssetBundleManifest");
 	}
 
 	//
