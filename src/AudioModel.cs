@@ -376,10 +376,12 @@ public class AudioModel : MonoBehaviour {
 	}
 	public bool PauseMusic(bool animated = false) {
 		if(activeMusic != null) {
-			if (animated)
-				StartCoroutine(Anims.fadeOut(activeMusic, musicFadeOut, 0, Anims.Modes.EaseIn, delegate() {
-					activeMusic.Pause();
+			if (animated) {
+				AudioSource fading = activeMusic;
+				StartCoroutine(Anims.fadeOut(fading, musicFadeOut, 0, Anims.Modes.EaseIn, delegate() {
+					fading.Pause();
 				}));
+			}
 			else {
 				// Volume drops to zero before pausing; ResumeMusic restores it from the cached
 				// base.
