@@ -501,7 +501,7 @@ public class BezierSpline : MonoBehaviour
         // the end.
         if (!loop && Mathf.Approximately(t, 1f))
         {
-            return points[points.Length - 1];
+            return useLocalPos ? points[points.Length - 1] : transform.TransformPoint(points[points.Length - 1]);
         }
 
         int i;
