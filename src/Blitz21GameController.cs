@@ -490,7 +490,7 @@ void computeCardSize() {
 	float hCardH = this.cardW / cardRatio;
 	// If the height implied by the width would overflow, width is taken from height instead;
 	// otherwise height follows from width.
-	if (hCardH > cardH) {
+	if (hCardH > this.cardH) {
 		this.cardW = this.cardH * cardRatio;
 	}
 	else {
