@@ -39,6 +39,7 @@ public class Blitz21StackView : MonoBehaviour
     [FoldoutGroup("FX")] public Anims.Modes  scoreBumpMode  = Anims.Modes.EaseOut;
 
     private float showHintTime;
+    private Coroutine hintFadeRoutine;
     public  float showHintDelay = 3f;
 
     private void Awake()
@@ -133,16 +134,24 @@ public class Blitz21StackView : MonoBehaviour
                 // Clearing the timer stops a pending delayed show from reappearing after this
                 // fade-out.
                 showHintTime = 0;
-                StartCoroutine(Anims.color(hintArrow, Colors.white(0), hintArrowFadeTime, 0, Anims.Modes.EaseInOut,
+                hintFadeRoutine = StartCoroutine(Anims.color(hintArrow, Colors.white(0), hintArrowFadeTime, 0, Anims.Modes.EaseInOut,
                 () =>
                 {
                     hintArrow.enabled = false;
+                    hintFadeRoutine = null;
                 }
                 ));
             }
             else
             {
+                if(enabled && hintFadeRoutine != null)
+                {
+                    StopCoroutine(hintFadeRoutine);
+                    hintFadeRoutine = null;
+                    StartCoroutine(Anims.color(hintArrow, Colors.white(hintArrowMaxAlpha), hintArrowFadeTime, 0, Anims.Modes.EaseInOut));
+                }
                 hintArrow.enabled = enabled;
+                showHintTime = 0;
             }
         }
         else
