@@ -32,6 +32,10 @@ public class Blitz21StreakNode : MonoBehaviour
             // The image grows from zero, so it is invisible at the start of the animation.
             StartCoroutine(Anims.scale(bonusImg.transform, 0f, 1f, scaleTime, mode:scaleMode));
         }
+        else
+        {
+            bonusImg.transform.localScale = Vector3.one;
+        }
     }
 
     public void hideBonus(bool animated)
