@@ -304,8 +304,8 @@ using System.Linq;
             int aVal = a.PokerValue;
             int bVal = b.PokerValue;
 
-            // == here is reference equality. Two distinct cards of the same value still return 1,
-            // so the result is not symmetric and is unreliable as a sort comparer.
+            // == here is reference equality. Two distinct cards of the same value return 0,
+            // so the result is symmetric and usable as a sort comparer.
             if (a == b)
             {
                 return 0;
@@ -315,7 +315,7 @@ using System.Linq;
                 // Compare other stuff
                 if (aVal == bVal)
                 {
-                    return 1; // Because we know this pair is different
+                    return 0; // Same value, so neither card is bigger
                 }
                 else
                 {
@@ -369,7 +369,7 @@ using System.Linq;
 		        // Compare other stuff
 		        if (aVal == bVal)
 		        {
-			        return 1; // Because we know a is not b
+			        return 0; // Same value, so neither card is bigger
 		        }
 		        else
 		        {
