@@ -63,10 +63,10 @@ public class CardDeck
 
     public void shuffleInOrder()
     {
-        // Rebuilds a single pack in suit order, Ace first, and leaves the decks field unchanged. A
-        // later shuffle with the same count may therefore skip the rebuild.
+        // Rebuilds a single pack in suit order, Ace first, and sets the decks field to one to match.
         this.cards.Clear(); // empty the deck first...
         this.addDeck();
+        this.decks = 1;
         this.dealt = 0;
     }
 
