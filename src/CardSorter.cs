@@ -7,6 +7,7 @@ public class CardSorter : MonoBehaviour
 {
     private bool isAlive = true;
     public float updateDelay = 0.05f;
+    private static readonly Dictionary<PlayingCard, PlayingCard> stackLead = new Dictionary<PlayingCard, PlayingCard>();
 
     private void Start()
     {
@@ -36,7 +37,15 @@ public class CardSorter : MonoBehaviour
     void sortChildren()
     {
         List<PlayingCard> cards = gameObject.GetComponentsInChildren<PlayingCard>(false).ToList();
+        stackLead.Clear();
+        foreach (var group in cards.GroupBy(c => c.parentStack))
+        {
+            PlayingCard lead = group.OrderBy(c => c.transform.position.z).First();
+            foreach (PlayingCard card in group)
+                stackLead[card] = lead;
+        }
         cards.Sort(CompareChildren);
+        stackLead.Clear();
 
         for (int i = 0; i < cards.Count; i++)
         {
@@ -58,6 +67,13 @@ public class CardSorter : MonoBehaviour
 
             if (lhs.parentStackPosition > rhs.parentStackPosition)
                 return 1;
+        }
+        else
+        {
+            // Cards of different stacks are ordered by the nearest card of each stack, so a raised
+            // (dragged) card still draws above the other stacks.
+            lhs = stackLead[lhs];
+            rhs = stackLead[rhs];
         }
 
         float comp = lhs.transform.position.z - rhs.transform.position.z;
