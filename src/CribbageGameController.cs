@@ -1165,9 +1165,8 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		inputPause();
 		enableNextBtn(false);
 
-		// After hand muggins the crib is always counted next, without checking whether crib cards
-		// exist.
-		if (state == State.MugginsHand)
+		// After hand muggins the crib is counted next when crib cards exist.
+		if (state == State.MugginsHand && cpuStack.numCards() > 0)
 		{
 			StartCoroutine(beginCountingCrib());
 			return;
