@@ -145,8 +145,8 @@ public class CribbageScoreSummaryView : ScoreSummaryView {
 		
 		yield return new WaitForSeconds(animSpeed * 1.5f);
 
-		// The separator is made transparent again after its slide-in has been started.
-		finalSeparator.color = Colors.alpha(finalSeparator.color, 0f);
+		// The separator is made fully opaque after its slide-in has been started.
+		finalSeparator.color = Colors.alpha(finalSeparator.color, 1f);
 		
 		yield return new WaitForSeconds(animSpeed * 1f);
 
