@@ -217,6 +217,7 @@ public class CribbageTimerView : GameTimerView
 
         // Only one corner piece should be visible for the chosen layout.
         corner101.Deactivate();
+        corner71.Deactivate();
         corner121.Activate();
 
         // The final hole is anchored to the right edge at mid-height and then positioned.
@@ -275,7 +276,7 @@ public class CribbageTimerView : GameTimerView
             p.sizeDelta = Vector2.one * pegSize121;
         }
 
-        ((RectTransform)parentHoles71[^1]).sizeDelta = Vector2.one * 30;
+        ((RectTransform)parentHoles121[^1]).sizeDelta = Vector2.one * 30;
     }
 
     [HorizontalGroup("Buttons")] [Button(ButtonSizes.Large)]
@@ -285,6 +286,7 @@ public class CribbageTimerView : GameTimerView
 
         corner101.Activate();
         corner121.Deactivate();
+        corner71.Deactivate();
 
         var lastHole = (RectTransform)parentHoles101[^1];
         lastHole.anchorMax = new Vector2(1f, 0.5f);
@@ -340,7 +342,7 @@ public class CribbageTimerView : GameTimerView
             p.sizeDelta = Vector2.one * pegSize101;
         }
 
-        ((RectTransform)parentHoles71[^1]).sizeDelta = Vector2.one * 30;
+        ((RectTransform)parentHoles101[^1]).sizeDelta = Vector2.one * 30;
     }
 
     [HorizontalGroup("Buttons")] [Button(ButtonSizes.Large)]
@@ -356,7 +358,7 @@ public class CribbageTimerView : GameTimerView
         var lastHole = (RectTransform)parentHoles71[^1];
         lastHole.anchorMax = new Vector2(1f, 0.5f);
         lastHole.anchorMin = new Vector2(1f, 0.5f);
-        lastHole.anchoredPosition = finalPos101;
+        lastHole.anchoredPosition = finalPos71;
         parentRow1.offsetMin = new Vector2(boardOffset71.x, parentRow1.offsetMin.y);
         parentRow1.offsetMax = new Vector2(boardOffset71.y, parentRow1.offsetMax.y);
         parentRow2.offsetMin = new Vector2(boardOffset71.x, parentRow2.offsetMin.y);
@@ -813,6 +815,10 @@ public class CribbageTimerView : GameTimerView
     /// </summary>
     private IEnumerator resetPegs()
     {
+        pegScores[0] = 0;
+        pegScores[1] = 0;
+        leadPeg = 0;
+
         // Waits one frame before reading hole positions.
         yield return null;
 
