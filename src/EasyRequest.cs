@@ -16,7 +16,7 @@ class EasyRequest {
         UnityWebRequest req = UnityWebRequest.Post(url, formData);
         yield return req.SendWebRequest();
 
-        if (req.isNetworkError) {
+        if (req.isNetworkError || req.isHttpError) {
             Debug.Log("Got Error: " + req.error);
 
             if (onError != null) {
