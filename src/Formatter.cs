@@ -46,7 +46,7 @@ public static class Formatter {
                     float resultf = Mathf.Floor(numf * 10 / basef) / 10;
                     float minf = Mathf.Floor(result);
 
-                    if (resultf > minf) { return resultf.ToString("F1" + arrString[i]); }
+                    if (resultf > minf) { return resultf.ToString("0.0" + arrString[i]); }
                     else { return result.ToString("#" + arrString[i]); }
                 }
                 else { return result.ToString("#" + arrString[i]); }
@@ -141,7 +141,7 @@ public static class Formatter {
     /// </summary>
     public static string asTime( float time, bool forceMins = false, bool verbose = false, int secondsPlaces = 0 )
     {
-        float t = time;
+        float t = (float)System.Math.Round(time, Mathf.Clamp(secondsPlaces, 0, 15), System.MidpointRounding.AwayFromZero);
         int days = Mathf.FloorToInt(t / (24 * 60 * 60));
         t -= days * (24 * 60 * 60);
         int hours = Mathf.FloorToInt(t / (60 * 60));
