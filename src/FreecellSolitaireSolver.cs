@@ -21,7 +21,7 @@ public class FreecellSolitaireSolver
     for (int i = 0; i < tableStacks.Length; i++)
     {
       PlayingCard card = tableStacks[i].topCard(); //table only has one option for free cards
-      if (card.faceUp)
+      if (card != null && card.faceUp)
       {
         if (card.model.val == Card.Value.Ace)
         {//someone drew and aced from deck after last revert, undo would be possible
