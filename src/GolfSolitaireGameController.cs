@@ -368,7 +368,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		}
 		if(drawStack.numCards() > 0) {
 			undoTrackDraw(num);
-			drawCards(num);
+			undoDrawCardCount = drawCards(num);
 			updateCardsMoved();
 			return true;
 		}
@@ -484,6 +484,7 @@ public class GolfSolitaireGameController : TimedGameController, ICardGameDelegat
 		foreach(CardStack stack in tableStacks) {
 			resetStackCards(stack);
 		}
+		resetStackCards(drawStack);
 		resetStackCards(wasteStack);
 		resetStackCards(freeStack);
 		resetStackCards(doneStack);
