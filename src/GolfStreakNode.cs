@@ -21,13 +21,17 @@ public class GolfStreakNode : MonoBehaviour
 		if (bonusImg == null)
 			return;
 		
-		// The image is activated even when not animated, so a static show only changes visibility.
+		// The image is activated even when not animated, so a static show appears at full size.
 		bonusImg.gameObject.Activate ();
         if (animated)
         {
 			bonusImg.gameObject.Activate ();
 			// Scaling from zero makes the bonus grow in instead of appearing at full size.
 			StartCoroutine (Anims.scale (bonusImg.transform, 0f, 1f, scaleTime, 0f, scaleMode, null, null));
+        }
+        else
+        {
+			bonusImg.transform.localScale = Vector3.one;
         }
     }
 		
