@@ -107,13 +107,12 @@ public class GolfStreakView : MonoBehaviour
             // that is 1 + 0.5 = 1.5 seconds.
             StartCoroutine(Anims.scale(xform, bonusScale.x, bonusScale.y, duration, 0f, mode, () =>
             {
-                if (onDone != null)
+                StartCoroutine(Anims.delay(bonusAnimDelay, () =>
                 {
-                    StartCoroutine(Anims.delay(bonusAnimDelay, () =>
-                    {
+                    if (onDone != null)
                         onDone(bonusText.transform.position);
-                    }));
-                }
+                    bonus.SetActive(false);
+                }));
             }));
         }
     }
