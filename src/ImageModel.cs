@@ -59,11 +59,12 @@ public class ImageModel {
     }
     
     private void cacheImage(WWW req, string name, bool saveToFile = true) {
-        if (req.texture == null) {
+        Texture2D texture = req.texture;
+        if (texture == null) {
             return;
         }
         
-        Sprite imgSprite = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+        Sprite imgSprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
         imageCache[name] = imgSprite;
         
@@ -104,10 +105,10 @@ public class ImageModel {
         WWW req = new WWW("file:///" + filename);
         yield return req;
         
-        if (req.texture) {
-            Texture2D tex = new Texture2D(2, 2);
+        Texture2D tex = req.texture;
+        if (tex) {
             req.LoadImageIntoTexture(tex);
-            Sprite sprite = Sprite.Create(req.texture, new Rect(0, 0, req.texture.width, req.texture.height), new Vector2(0.5f, 0.5f));
+            Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
             imageCache[cacheName] = sprite;
         }
         else {
