@@ -30,6 +30,8 @@ public class LoadingScreenView : MonoBehaviour
 
     float timeActivated;
     bool activated;
+    bool slidingOut;
+    Vector3 slideOutStart;
 
     void Awake ()
     {
@@ -70,6 +72,11 @@ public class LoadingScreenView : MonoBehaviour
         if (activated) {
             return;
         }
+        StopAllCoroutines ();
+        if (slidingOut) {
+            transform.position = slideOutStart;
+            slidingOut = false;
+        }
         gameObject.SetActive (true);
         Instance.label.text = text;
         canvasGroup.blocksRaycasts = true;
@@ -86,6 +93,7 @@ public class LoadingScreenView : MonoBehaviour
                 StartCoroutine (Anims.fadeIn (gameObject, entrySpeed));
                 break;
             case EntryStyle.Slide:
+                canvasGroup.alpha = 1f;
                 StartCoroutine (Anims.slideIn (transform, Anims.SlideDir.Right, entrySpeed));
                 break;
             case EntryStyle.None:
@@ -126,7 +134,10 @@ public class LoadingScreenView : MonoBehaviour
                 Vector3 endPos = startPos;
                 Rect r = transform.worldRect ();
                 endPos.x += r.width;
+                slideOutStart = startPos;
+                slidingOut = true;
                 StartCoroutine (Anims.move (transform, startPos, endPos, exitSpeed, delay, Anims.Modes.EaseIn, () => {
+                    slidingOut = false;
                     canvasGroup.alpha = 0f;
                     // The position is put back after the slide-out, so the next show starts on
                     // screen.
