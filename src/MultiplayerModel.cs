@@ -101,7 +101,7 @@ public class MultiplayerModel {
                 return SkillzCrossPlatform.Random.InsideUnitCircle();
             }
 
-            float radius = 1.0f;
+            float radius = Mathf.Sqrt(Value());
             float theta = Value() * 2 * Mathf.PI;
 
             Vector2 result;
