@@ -141,8 +141,9 @@ public class PagedScrollView : MonoBehaviour,  IBeginDragHandler, IDragHandler, 
 
 	void moveContent(Vector2 targetPos) {
 		var worldRect = content.worldRect();
-		var targetX = clampHorizontal ? Mathf.Clamp(targetPos.x,-worldRect.width,0) : targetPos.x;
-		var targetY = clampVertical ? Mathf.Clamp(targetPos.y,-worldRect.height,0) : targetPos.y;
+		var origin = content.parent.position;
+		var targetX = clampHorizontal ? Mathf.Clamp(targetPos.x,origin.x-worldRect.width,origin.x) : targetPos.x;
+		var targetY = clampVertical ? Mathf.Clamp(targetPos.y,origin.y-worldRect.height,origin.y) : targetPos.y;
 		content.position = new Vector3(scrollHorizontal ? targetX : content.position.x, scrollVertical ? targetY : content.position.y, content.position.z);
 	}
 
@@ -169,9 +170,11 @@ public class PagedScrollView : MonoBehaviour,  IBeginDragHandler, IDragHandler, 
 	}
 	
 	int getPageForPosition(Vector3 pos) {
-		// Rounds to the nearest page and clamps to the range 0 to maxPages-1. pageWidth must be
+		// Rounds to the nearest page and clamps to the range 0 to maxPages-1. The page size must be
 		// non-zero, or the division yields NaN or infinity.
-		return Mathf.Clamp(Mathf.RoundToInt(-transform.InverseTransformPoint(pos).x / pageWidth), 0, maxPages-1);
+		var local = transform.InverseTransformPoint(pos);
+		var offset = (!scrollHorizontal && scrollVertical) ? -local.y / transform.worldRect().height : -local.x / pageWidth;
+		return Mathf.Clamp(Mathf.RoundToInt(offset), 0, maxPages-1);
 	}
 
 	Vector3 getPagePosition(int page) {
