@@ -91,10 +91,10 @@ public class PokerScoreSummaryView : ScoreSummaryView {
 
         yield return new WaitForSeconds(animSpeed * 1.5f);
 
-        // Once the separator has slid in, its alpha is set to zero before the final score row
+        // Once the separator has slid in, its alpha is set to full before the final score row
         // appears.
         var color = finalSeparator.color;
-        color.a = 0;
+        color.a = 1;
         finalSeparator.color = color;
 
         yield return new WaitForSeconds(animSpeed);
