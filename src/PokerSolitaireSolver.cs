@@ -857,6 +857,24 @@ public class PokerSolitaireSolver
 			}
 		}
 
+		if(!foundStraight)
+		{
+			// Fewer than two new values: try each single new value, then the shared cards alone.
+			for(int i = size - 1; i >= 0; i--)
+			{
+				if(!containsValue(tempStack, sortedHandUniqueValsOptimal[i].val))
+				{
+					addSorted(tempStack, sortedHandUniqueValsOptimal[i]);
+					bool hasSingle = stackHasStraight(tempStack, false, ref highCard, models);
+					tempStack.Remove(sortedHandUniqueValsOptimal[i]);
+					if(hasSingle)
+						return true;
+				}
+			}
+			if(stackHasStraight(tempStack, false, ref highCard, models))
+				return true;
+		}
+
 		if(foundStraight)
 		{
 			// Restores the best straight when the last test left a weaker result in models and
@@ -975,6 +993,7 @@ public class PokerSolitaireSolver
             }
             i = (i == 0 ? 12 : i - 1);
         } while (i > 0);
+        models.Clear();
     	return false;
     }
 }
