@@ -33,6 +33,7 @@ public class PokerStackView : MonoBehaviour {
     public float showHintDelay = 0.8f;
     
     private float showHintTime;
+    private Coroutine hintFadeRoutine;
 
     public float spotlightAlphaMax = 0.25f;
     public bool spotlightActive;
@@ -81,11 +82,20 @@ public class PokerStackView : MonoBehaviour {
                 showHintTime = 0;
                 // The arrow stays enabled until the fade to clear ends, then it is disabled. The
                 // pending countdown is cleared so it cannot bring the arrow back.
-                StartCoroutine(Anims.color(hintArrow, Colors.white(0), hintArrowFadeTime, 0, Anims.Modes.EaseInOut, () => {
+                hintFadeRoutine = StartCoroutine(Anims.color(hintArrow, Colors.white(0), hintArrowFadeTime, 0, Anims.Modes.EaseInOut, () => {
                     hintArrow.enabled = false;
+                    hintFadeRoutine = null;
                 }));
             }   
             else {
+                if (!enabled) {
+                    showHintTime = 0;
+                }
+                else if (hintFadeRoutine != null) {
+                    StopCoroutine(hintFadeRoutine);
+                    hintFadeRoutine = null;
+                    StartCoroutine(Anims.color(hintArrow, Colors.white(hintArrowMaxAlpha), hintArrowFadeTime, 0, Anims.Modes.EaseInOut));
+                }
                 hintArrow.enabled = enabled;
             }
         }
