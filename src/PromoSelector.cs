@@ -46,8 +46,8 @@ public class PromoSelector : MonoBehaviour {
 
         Tools.ShuffleList (warehouse);
         // If there are as many pins as itemsToShow or more, this is zero or negative and no extra
-        // units show. It also assumes the pool holds at least this many units.
-        int showCount = itemsToShow - totalPins;
+        // units show. It is also capped at the number of units in the pool.
+        int showCount = Mathf.Min (itemsToShow - totalPins, warehouse.Count);
         for (int i = 0; i < showCount; i++) {
             warehouse [i].gameObject.Activate ();
             // Each chosen unit moves to the end of its parent's children, so shown units come
