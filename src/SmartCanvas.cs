@@ -122,14 +122,13 @@ public class SmartCanvas : MonoBehaviour
     public static bool isTablet()
     {
         // Don't use DPI, because that's noisy. Instead, determine whether this
-        // screen is more square. If so (width/height ratio is greater than some range),
+        // screen is more square. If so (short/long side ratio is greater than some range),
         // then it's a tablet style screen.
         
-        float actual = (float)Screen.width/(float)Screen.height;
+        float actual = (float)Mathf.Min(Screen.width, Screen.height)/(float)Mathf.Max(Screen.width, Screen.height);
         float ideal = 0.6566667f; // the iPhone (tallest) aspect ratio - qualifies this as phone screen
 
-        // The ratio is width over height, so any landscape screen is above 1 and counts as a
-        // tablet here.
+        // The ratio is short side over long side, so orientation does not change the result.
         if (actual >= ideal)
             return true;
 
