@@ -381,7 +381,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
         if (drawStack.numCards() > 0)
         {
             undoTrackDraw(num);
-            drawCards(num);
+            undoDrawCardCount = drawCards(num);
             updateCardsMoved();
             return true;
         }
@@ -538,6 +538,7 @@ public class TriPeaksSolitaireGameController : TimedGameController, ICardGameDel
             resetStackCards(stack);
         }
 
+        resetStackCards(drawStack);
         resetStackCards(wasteStack);
         resetStackCards(freeStack);
         resetStackCards(doneStack);
