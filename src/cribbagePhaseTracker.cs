@@ -24,6 +24,8 @@ public class CribbagePhaseTracker : MonoBehaviour
     public GameObject[] stageHelp;//covers, raws, flips, peg, hand
     private Transform highlightTransform;
     private bool helpActive;
+    private int helpIndex;
+    private Coroutine helpFade;
     
     public enum Phase
     {
@@ -108,10 +110,17 @@ public class CribbagePhaseTracker : MonoBehaviour
     public void showHelp()
     {
         if ( helpActive ) { hideHelp(); }
+        if ( helpFade != null )
+        {
+            StopCoroutine( helpFade );
+            helpFade = null;
+            stageHelp[helpIndex].Deactivate();
+        }
         helpActive = true;
         helpParent.Activate();
         
         int index = (int)phase;
+        helpIndex = index;
         if ( stageHelp[index] != null )
         {
             stageHelp[index].Activate();        
@@ -122,11 +131,12 @@ public class CribbagePhaseTracker : MonoBehaviour
     public void hideHelp()
     {
         helpActive = false;
-        int index = (int)phase;
+        int index = helpIndex;
         if ( stageHelp[index] != null )
         {
-            StartCoroutine( Anims.fadeOut( stageHelp[index], delegate
+            helpFade = StartCoroutine( Anims.fadeOut( stageHelp[index], delegate
             {
+                helpFade = null;
                 stageHelp[index].Deactivate();
                 helpParent.Deactivate();
             } ));    
