@@ -15,8 +15,7 @@ public class PokerStreakNode : MonoBehaviour
     public Anims.Modes scaleOutMode = Anims.Modes.EaseIn;
 
     /// <summary>
-    /// A missing bonus image is ignored. Without animation the image just appears at whatever scale
-    /// it had last.
+    /// A missing bonus image is ignored. Without animation the image appears at full size.
     /// </summary>
     public void showBonus(bool animated) {
         if (bonusImg == null) {
@@ -27,6 +26,9 @@ public class PokerStreakNode : MonoBehaviour
         if (animated) {
             bonusImg.gameObject.Activate();
             StartCoroutine(Anims.scale(bonusImg.transform, 0, 1, scaleTime, 0, scaleMode));
+        }
+        else {
+            bonusImg.transform.localScale = Vector3.one;
         }
     }
 
