@@ -157,9 +157,8 @@ public class Blitz21ScoreSummaryView : ScoreSummaryView
 
         yield return new WaitForSeconds(animSpeed * 1.5f);
 
-        // Hides the separator again right after its slide starts, before the final score row
-        // appears.
-        finalSeparator.color = Colors.alpha(finalSeparator.color, 0);
+        // Shows the separator right after its slide starts, before the final score row appears.
+        finalSeparator.color = Colors.alpha(finalSeparator.color, 1);
 
         yield return new WaitForSeconds(animSpeed);
 

@@ -301,9 +301,9 @@ public class ScoreSummaryView: MonoBehaviour {
 		}));
 		yield return new WaitForSeconds(animSpeed * 1.5f);
 
-		// Sets the separator's alpha to zero right after the time row's wait, which the slide
+		// Sets the separator's alpha to full right after the time row's wait, which the slide
 		// started in the callback above may overlap.
-		finalSeparator.color = Colors.alpha(finalSeparator.color, 0);
+		finalSeparator.color = Colors.alpha(finalSeparator.color, 1);
 		yield return new WaitForSeconds(animSpeed);
 		
 		//final score
