@@ -113,6 +113,25 @@ public class PokerTests
         Assert.Equal("HighCard A: AC", Best("AC 3D", "JH 8S 6D 4C 2H"));
     }
 
+    [Fact]
+    public void TheOptimalHandTakesAStraightOfOnePoolCardAndEachCardOnce()
+    {
+        Engine.Reset();
+        Scenes.GameKit.Cards(null);
+        PokerSolitaireSolver solver = new PokerSolitaireSolver();
+        solver.setupStacks(new[] { Stack("9C 8D 7H 6S 2C") });
+        HandType type = HandType.HighCard;
+        Card.Value high = Card.Value.Two;
+        List<Card> hand = new List<Card>();
+        solver.getOptimalHand(Stack("10H 10S 9D 9H 8C 8S 7D 7C").cards.Select(c => c.model).ToList(), ref type, ref high, hand);
+        Assert.Equal("Straight 10", type + " " + Card.ToString(high));
+
+        solver.setupStacks(new[] { Stack("2C KD 9H 7S 4D") });
+        hand.Clear();
+        solver.getOptimalHand(Stack("2D JC 10H 8C 6S 5H QC 3D").cards.Select(c => c.model).ToList(), ref type, ref high, hand);
+        Assert.Equal("OnePair 2: 2C 2D", type + " " + Card.ToString(high) + ": " + string.Join(" ", hand.Select(Name)));
+    }
+
     /// <summary>Opens Poker from home with the deck's first cards in this order (the 5 shared cards, then the play cards), dealt.</summary>
     static void Deal(string cards)
     {

@@ -53,6 +53,16 @@ public class TriPeaksTests
     }
 
     [Fact]
+    public void ANewGameDealsTheLastDrawPileAnew()
+    {
+        TriPeaksSolitaireGameController c = Start();
+        string[] drawn = c.drawStack.cards.Select(x => x.model.ToString() + x.model.SuitString()).ToArray();
+        foreach (string step in new[] { "click EndGame", "click GiveUp", "wait 8", "click NewGame", "wait 8" }) Play.Do(step);
+        Assert.Equal(23, c.drawStack.numCards());
+        Assert.NotEqual(drawn, c.drawStack.cards.Select(x => x.model.ToString() + x.model.SuitString()).ToArray());
+    }
+
+    [Fact]
     public void ACardCoveredAgainByUndoIsNoMove()
     {
         TriPeaksSolitaireGameController c = Start();
