@@ -88,12 +88,12 @@ public class CardSorter : MonoBehaviour
             return 0;
         }
 
-        int half = lhs.transform.GetSiblingIndex();
-        int halj = rhs.transform.GetSiblingIndex();
+        int indexA = lhs.transform.GetSiblingIndex();
+        int indexB = rhs.transform.GetSiblingIndex();
 
         // On a tie, current sibling order is kept. Equal indexes never reach here, since distinct
         // siblings differ.
-        return (half < halj) ? -1 : 1;
+        return (indexA < indexB) ? -1 : 1;
     }
 
     private void OnDestroy()

@@ -1048,13 +1048,13 @@ public class CardStack : MonoBehaviour
         if (cards.Count > 0)
         {
             PlayingCard card = cards[0];
-            Vector3[] sel = new Vector3[4];
-            ((RectTransform)card.mTransform).GetWorldCorners(sel);
+            Vector3[] corners = new Vector3[4];
+            ((RectTransform)card.mTransform).GetWorldCorners(corners);
             float x = float.MaxValue;
             float y = float.MaxValue;
             float xx = float.MinValue;
             float yy = float.MinValue;
-            foreach (var p in sel)
+            foreach (var p in corners)
             {
                 x = Mathf.Min(x, p.x);
                 xx = Mathf.Max(xx, p.x);
@@ -1064,9 +1064,9 @@ public class CardStack : MonoBehaviour
             if (cards.Count > 1)
             {
                 card = cards[cards.Count - 1];
-                sel = new Vector3[4];
-                ((RectTransform)card.mTransform).GetWorldCorners(sel);
-                foreach (var p in sel)
+                corners = new Vector3[4];
+                ((RectTransform)card.mTransform).GetWorldCorners(corners);
+                foreach (var p in corners)
                 {
                     x = Mathf.Min(x, p.x);
                     xx = Mathf.Max(xx, p.x);

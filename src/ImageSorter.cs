@@ -38,12 +38,12 @@ public class ImageSorter : MonoBehaviour
 
     public void sortChildren()
     {
-        var jnl = gameObject.GetComponentsInChildren<Image>(false).ToList();
-        jnl.Sort(CompareChildren);
+        var images = gameObject.GetComponentsInChildren<Image>(false).ToList();
+        images.Sort(CompareChildren);
 
-        for (var i = 0; i < jnl.Count; i++)
+        for (var i = 0; i < images.Count; i++)
         {
-            jnl[i].transform.SetSiblingIndex(i);
+            images[i].transform.SetSiblingIndex(i);
         }
     }
 

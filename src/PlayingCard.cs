@@ -1103,7 +1103,7 @@ public partial class PlayingCard : MonoBehaviour, IBeginDragHandler, IPointerEnt
         }
 
         if(!dropDone) {
-            Vector3 cyp = dropTarget - mTransform.position;
+            Vector3 offset = dropTarget - mTransform.position;
 
             //forces
             float cdt = Mathf.Min(springTimeDeltaMax, Time.deltaTime);
@@ -1111,7 +1111,7 @@ public partial class PlayingCard : MonoBehaviour, IBeginDragHandler, IPointerEnt
             // again, so per frame the velocity changes by stiffness times the offset, independent
             // of frame length. With a stiffness of 12 and an offset of 10 units, each frame adds
             // 120 units per second of velocity toward the target.
-            Vector3 hooke1 = Vector3.Scale(cyp, springStiffness3 / cdt);
+            Vector3 hooke1 = Vector3.Scale(offset, springStiffness3 / cdt);
             Vector3 damp1 = Vector3.Scale(dropVel, springDamping3 / cdt) ;
 
             //perform the force20
