@@ -71,10 +71,10 @@ public class GolfSolitaireTests
     public void ANewGameDealsTheLastDrawPileAnew()
     {
         GolfSolitaireGameController c = Start();
-        string[] drawn = c.drawStack.cards.Select(x => x.model.ToString() + x.model.SuitString()).ToArray();
+        Card[] drawn = c.drawStack.cards.Select(x => x.model).ToArray();
         foreach (string step in new[] { "click EndGame", "click GiveUp", "wait 8", "click NewGame", "wait 8" }) Play.Do(step);
         Assert.Equal(11, c.drawStack.numCards());
-        Assert.NotEqual(drawn, c.drawStack.cards.Select(x => x.model.ToString() + x.model.SuitString()).ToArray());
+        Assert.NotEqual(drawn, c.drawStack.cards.Select(x => x.model).ToArray());
     }
 
     [Fact]
