@@ -110,9 +110,6 @@ void Start() {
 	computeCardSize();
 	spawnCards();
 
-	// Instructions are turned off here regardless of getGameParameters, so the game always deals
-	// directly.
-	showInstructions = false;
 	if (showInstructions) {
 		viewHelp(true);
 	} else {

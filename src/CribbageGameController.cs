@@ -202,9 +202,6 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 		getGameParameters();
 		computeCardSize();
 		spawnCards();   //setup instance of all the cards for use in this game
-		// Forces the no-instructions path on every start, so the flag set by getGameParameters
-		// from the seen count never reaches the branch below.
-		showInstructions = false;
 		if (showInstructions)
 		{
 			Debug.Log("Showing FTUE instructions");
@@ -221,7 +218,9 @@ public class CribbageGameController : TimedGameController, ICardGameDelegate, II
 
 	public void instructionsDone()
 	{
-
+		//the first-time instructions hold the deal until they close
+		if (dealStack.numCards() > 0)
+			StartCoroutine(delayedDeal(0));
 	}
 
 	#endregion

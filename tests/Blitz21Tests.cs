@@ -16,7 +16,7 @@ public class Blitz21Tests
     /// <summary>Opens Blitz21 from a fresh home with the deck's first cards in this order (e.g. "AC", "10H"), dealt and the first on the waste.</summary>
     static void Deal(params string[] top)
     {
-        Play.Start(AppModel.HomeScene);
+        Play.Start(AppModel.HomeScene, 1, "FTUE_seen_Blitz21");
         SceneManager.LoadScene("Blitz21");
         CardDeck deck = Blitz21GameController.instance.deck;
         for (int i = 0; i < top.Length; i++) {
@@ -29,7 +29,7 @@ public class Blitz21Tests
     [Fact]
     public void ASeededDealPlaysThroughTheHost()
     {
-        Play.Start("Blitz21", 3);
+        Play.Start("Blitz21", 3, "FTUE_seen_Blitz21");
         Play.Do("wait 4");
         Assert.Equal("AC", Cards("waste"));
         Assert.Equal("51", Text("DrawRemain"));

@@ -10,7 +10,7 @@ public class CribbageTests
     /// <summary>Seed 11: puts KS and 7D in the crib and pegs 2C, 9H, AC, 7H against the CPU's 8D, 7C, 7D, KS.</summary>
     static void DiscardAndPeg()
     {
-        Play.Start("Cribbage", 11);
+        Play.Start("Cribbage", 11, "FTUE_seen_Cribbage");
         Play.Do("wait 6");
         Assert.Equal("9H 2C KS AC 7D 7H", Cards("hand"));
         Play.Do("tap hand:2");

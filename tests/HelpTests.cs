@@ -20,4 +20,19 @@ public class HelpTests
         Assert.Equal(7, Play.Find<CardStack>("table6").cards.Count);
         Assert.Equal(1, PlayerPrefs.GetInt("FTUE_seen"));
     }
+
+    [Fact]
+    public void CribbageAndBlitz21ShowTheirFirstRunHelpAndDealWhenItCloses()
+    {
+        foreach (string game in new[] { "Cribbage", "Blitz21" }) {
+            Play.Start(game, 3);
+            Play.Do("wait 3");
+            Assert.True(GameObject.Find("HelpView") != null);
+            Assert.Empty(Play.Find<CardStack>("draw").cards);
+            Assert.Equal("ok", Play.Do("click CloseHelp"));
+            Play.Do("wait 6");
+            Assert.NotEmpty(Play.Find<CardStack>("draw").cards);
+            Assert.Equal(1, PlayerPrefs.GetInt("FTUE_seen_" + game));
+        }
+    }
 }
