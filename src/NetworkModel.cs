@@ -68,8 +68,6 @@ public class NetworkModel
         if (UnityEngine.Debug.isDebugBuild) {
             serverDev = true;     
         }
-        // Turn on dev if you are testing something with dev functionality.      
-        serverDev = true;
         selectServer(serverDev);
     }
 

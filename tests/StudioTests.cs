@@ -21,6 +21,12 @@ public class StudioTests
     }
 
     [Fact]
+    public void ApiRequestsGoToTheLiveServerOverHttps()
+    {
+        Assert.Equal("https://api.backend.example/v1/signup", NetworkModel.Instance.getEndpoint("signup"));
+    }
+
+    [Fact]
     public void RectOverlapIsNegativeApartZeroTouchingPositiveOverlapping()
     {
         Rect a = new Rect(0, 0, 10, 10);
